@@ -1,0 +1,7 @@
+namespace GALRALIX.X3E.JobEditor
+{
+	internal enum FilterSettings
+	{
+		id, name
+	}
+}

@@ -1,0 +1,9 @@
+namespace GALRALIX.X3E.TextResourceEditor.Renderer
+{
+	internal class Document : Element
+	{
+		public Document() : base("#document")
+		{
+		}
+	}
+}

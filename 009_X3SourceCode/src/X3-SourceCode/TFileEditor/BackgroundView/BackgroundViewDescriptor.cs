@@ -1,0 +1,24 @@
+using System;
+using System.IO;
+using GALRALIX.X3E.TObjects;
+using GALRALIX.X3E.ObjectProperties;
+using GALRALIX.X3E.ObjectProperties.X3;
+
+namespace GALRALIX.X3E.TFileEditor
+{
+	class BackgroundViewDescriptor : ITFileViewDescriptor
+	{
+		public bool CanLoadFile( string fileName )
+		{
+			if (MyString.Contains(Path.GetFileNameWithoutExtension(fileName), "TBackgrounds", true))
+				return true;
+
+			return false;
+		}
+
+		public ITFileViewInstance CreateInstance()
+		{
+			return new BackgroundView();
+		}
+	}
+}

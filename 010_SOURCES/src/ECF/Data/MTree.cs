@@ -1,0 +1,8 @@
+namespace GALRALIX.Data
+{
+	public interface IFilter
+	{
+		bool Filter(object value);
+	}
+
+}

@@ -1,0 +1,8 @@
+namespace GALRALIX.X3E.Config
+{
+    internal interface IPluginFileClassInfo
+    {
+        string pluginID { get; set; }
+        string extension { get; set; }
+    }
+}

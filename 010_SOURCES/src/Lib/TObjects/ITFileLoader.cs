@@ -1,0 +1,9 @@
+using System.IO;
+
+namespace GALRALIX.X3E.TObjects
+{
+    internal interface ITFileLoader
+    {
+        TObjectList<TObject> Load(Stream stream);
+    }
+}

@@ -1,0 +1,8 @@
+namespace GALRALIX.X3E
+{
+    internal enum ToolIconSource
+    {
+        buildIn,
+        external
+    }
+}

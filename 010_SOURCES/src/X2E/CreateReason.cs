@@ -1,0 +1,9 @@
+namespace GALRALIX.X3E
+{
+	public enum CreateReason
+	{
+		openFile = 0,
+		menuInvoke = 1,
+		remoteCreate = 2
+	}
+}

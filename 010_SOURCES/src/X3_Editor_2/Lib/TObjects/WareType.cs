@@ -1,0 +1,12 @@
+namespace GALRALIX.X3E.TObjects
+{
+    public enum WareType
+    {
+        energy,
+        biological,
+        food,
+        mineral,
+        technology,
+        natural,
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace GALRALIX.X3E
+{
+    [Flags]
+    public enum PluginFeatures
+    {
+        none = 0,
+        open = 1,
+        save = 2,
+        openSave = 3,
+        menuInvoke = 4,
+        singleInstance = 8
+    }
+}
