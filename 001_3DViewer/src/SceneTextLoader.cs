@@ -5,12 +5,12 @@ using System.Text;
 using Microsoft.Win32;
 using GALRALIX.X2Core.HFS;
 using GALRALIX.X2Core.X2FD;
-using GALRALIX.X2Core.STPA;
 using GALRALIX.X2Core.Text;
 using DTL = GALRALIX.X2Core.Text.TextLoader;
 using TT = GALRALIX.X2Core.Text.BodTokenType;
 using SlimDX;
 using X3DGraphics = GALRALIX.X3E.ThreeDeeViewer.Graphics;
+using Exception = System.Exception;
 
 namespace GALRALIX.X3E.ThreeDeeViewer
 {
@@ -83,7 +83,7 @@ namespace GALRALIX.X3E.ThreeDeeViewer
           X3DGraphics.Scene.Frame frame = LoadFrame();
           node.frames.Add(frame);
 
-          if (frame.index == -1) // done!
+          if (frame.index == -1 || tok.type != TT.eol) // done!
           {
             scene.Add(node);
             node = null;

@@ -124,7 +124,12 @@ namespace GALRALIX.X3E.ThreeDeeViewer.Graphics
 				node = NodeFromScene(m_repository.scenes.LoadScene(file));
 			}
 			else {
-				node = NodeFromModel(m_repository.models.LoadModel(file));
+				try {
+					node = NodeFromModel(m_repository.models.LoadModel(file));
+				}
+				catch (Exception e) {
+					Trace.AddError("Error loading model '{0}': {1}", file.fileName, e.Message);
+				}
 			}
 
 			return node;
@@ -256,6 +261,7 @@ namespace GALRALIX.X3E.ThreeDeeViewer.Graphics
 				// operate on translation, no rotations.  We need to add that functionality
 				// though and use a real transform when everything is worked out.			
 				bs.Center = Vector3.TransformCoordinate(bs.Center, node.transform.globalTransform);
+				bs.Radius *= new Vector3(node.transform.globalTransform.M11, node.transform.globalTransform.M12, node.transform.globalTransform.M13).Length();
 				float d;
 				if (Ray.Intersects(ray, bs, out d)) {
 					objs.AddLast(node);

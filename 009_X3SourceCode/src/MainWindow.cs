@@ -4,13 +4,13 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using GALRALIX.UI;
-using GALRALIX.UI.Native;
-using GALRALIX.X2;
 using GALRALIX.X2Core.X2FD;
 using GALRALIX.X3E.TFileEditor.Properties;
 using GALRALIX.X3E.TObjects;
 using GALRALIX.X3E.UI;
 using File = GALRALIX.X2Core.X2FD.File;
+using Path = System.IO.Path;
+using Exception = System.Exception;
 
 namespace GALRALIX.X3E.TFileEditor {
 	internal partial class MainWindow : UserControl, IX3EditorDocumentPlugin {
@@ -20,12 +20,12 @@ namespace GALRALIX.X3E.TFileEditor {
 		private List<ITFileViewDescriptor> m_pluginDescriptors = new List<ITFileViewDescriptor>();
 
 		private static Type[] PLUGINS = { 
-			typeof(GALRALIX.X3E.TFileEditor.Ware.WareViewDecriptor), typeof(GALRALIX.X3E.TFileEditor.Ships.ShipViewDecriptor), 
-			typeof(GALRALIX.X3E.TFileEditor.Weapons.LaserViewDecriptor), typeof(GALRALIX.X3E.TFileEditor.Cockpit.CockpitViewDescriptor), 
-			typeof(GALRALIX.X3E.TFileEditor.Background.BackgroundViewDescriptor), typeof(GALRALIX.X3E.TFileEditor.Weapons.MissileViewDescriptor), 
-			typeof(GALRALIX.X3E.TFileEditor.Weapons.BulletViewDescriptor), typeof(GALRALIX.X3E.TFileEditor.ShieldViewDecriptor), 
-			typeof(GALRALIX.X3E.TFileEditor.Factories.FactoryViewDecriptor), typeof(GALRALIX.X3E.TFileEditor.Docks.DockViewDecriptor), 
-			typeof(GALRALIX.X3E.TFileEditor.Special.SpecialViewDecriptor), typeof(GALRALIX.X3E.TFileEditor.Wrecks.WreckViewDecriptor)
+			typeof(GALRALIX.X3E.TFileEditor.WareViewDecriptor), typeof(GALRALIX.X3E.TFileEditor.Ships.ShipViewDecriptor), 
+			typeof(GALRALIX.X3E.TFileEditor.LaserViewDecriptor), typeof(GALRALIX.X3E.TFileEditor.CockpitViewDescriptor), 
+			typeof(GALRALIX.X3E.TFileEditor.BackgroundViewDescriptor), typeof(GALRALIX.X3E.TFileEditor.MissileViewDescriptor), 
+			typeof(GALRALIX.X3E.TFileEditor.BulletViewDescriptor), typeof(GALRALIX.X3E.TFileEditor.ShieldViewDecriptor), 
+			typeof(GALRALIX.X3E.TFileEditor.FactoryViewDecriptor), typeof(GALRALIX.X3E.TFileEditor.DockViewDecriptor), 
+			typeof(GALRALIX.X3E.TFileEditor.SpecialViewDecriptor), typeof(GALRALIX.X3E.TFileEditor.WreckViewDecriptor)
 		};
 		
 		private bool filterActive { get { return !leftSplitter.Panel2Collapsed; } }
@@ -56,7 +56,7 @@ namespace GALRALIX.X3E.TFileEditor {
 
 		void IX3EditorPlugin.OnInstanceCreated(IX3Editor editor, CreateReason reason) {
 			m_editor = editor;
-			editor.tabIcon = Resources.TEditor_document;
+			editor.tabIcon = Properties.Resources.TEditor_document;
 			editor.menu = mainMenu;
 			editor.statusbar = statusBar;
 
@@ -181,7 +181,7 @@ namespace GALRALIX.X3E.TFileEditor {
 		}
 
 		object IX3EditorPlugin.OnCommand(string sender, string comand, object[] args) {
-			throw new NotImplementedException();
+			return null;
 		}
 
 		private void ShowObjects() {
@@ -196,7 +196,7 @@ namespace GALRALIX.X3E.TFileEditor {
 
 			objectView.Columns[1].Text = rbShowName.Checked ? "Name" : "ID";
 			if (m_filter != null) {
-				m_filter.settings = rbShowName.Checked ? FilterSettings.Names : FilterSettings.IDs;
+				m_filter.settings = rbShowName.Checked ? FilterSettings.name : FilterSettings.id;
 			}
 
 			objectView.BeginUpdate();

@@ -128,7 +128,7 @@ namespace GALRALIX.X3E
 
 		public SupportedFileType() { }
 
-		public SupportedFileType(string name, string[] fileDialogExtensions)
+		public SupportedFileType(string name, params string[] fileDialogExtensions)
 		{
 			this.name = name;
 			this.supportedExtensions = fileDialogExtensions;

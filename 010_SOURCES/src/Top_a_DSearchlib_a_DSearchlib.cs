@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using GALRALIX.Data.XmlSettings;
+using static GALRALIX.Data.XmlSettings;
 using GALRALIX.X2Core;
 using GALRALIX.X2Core.Text;
 
@@ -341,10 +341,18 @@ namespace GALRALIX.X2Core.HFS
 			var ppath = parent.GetFullPath(relative);
 			if (!string.IsNullOrEmpty(ppath))
 			{
-				return global::System.IO.Path.Combine(ppath, name);
+				return Combine(ppath, name);
 			}
 
 			return name;
+		}
+
+		/// <summary>
+		/// Joins a node path and a name with '\' (after the "catalog::" root no separator).
+		/// </summary>
+		internal static string Combine(string path, string name)
+		{
+			return path.EndsWith("::") ? path + name : path + "\\" + name;
 		}
 
 		public override string ToString()

@@ -3,6 +3,12 @@ using System.Collections.Generic;
 
 namespace GALRALIX.Collections
 {
+	internal enum RecursiveEnumeratorMode
+	{
+		preOrder,
+		postOrder
+	}
+
 	/// <summary>
 	/// Enumerate an object whose elements are enumerable.
 	/// </summary>

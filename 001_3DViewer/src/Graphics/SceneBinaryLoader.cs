@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using GALRALIX.X2Core.HFS;
 using GALRALIX.X2Core.X2FD;
-using GALRALIX.X2Core.STPA;
 using SlimDX;
 using SlimDX.Direct3D9;
 using D3D=SlimDX.Direct3D9;
@@ -130,7 +129,7 @@ namespace GALRALIX.X3E.ThreeDeeViewer.Graphics
 		/// <param name="s"></param>
 		private void LoadConstants (BinaryLoader.Stream s)
 		{
-			int cons = s.ReadInt();
+			int cons = s.PeekInt();
 			BinaryLoader.CheckHeader(s, cons);
 
 			// read count of constants
@@ -152,7 +151,7 @@ namespace GALRALIX.X3E.ThreeDeeViewer.Graphics
 		/// <param name="s"></param>
 		private void LoadNotes (BinaryLoader.Stream s, int count)
 		{
-			int notes = s.ReadInt();
+			int notes = s.PeekInt();
 			BinaryLoader.CheckHeader(s, notes);
 
 			// read the notes, not sure what these are for, don't load them, just read

@@ -7,6 +7,7 @@ using GALRALIX.X3E.ThreeDeeViewer.Graphics;
 using GALRALIX.SOLVETOR;
 using System.IO;
 using SlimDX;
+using Path = System.IO.Path;
 
 namespace GALRALIX.X3E.ThreeDeeViewer
 {
@@ -93,6 +94,8 @@ namespace GALRALIX.X3E.ThreeDeeViewer
 
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing && m_engine != null)
+				((IDisposable)this).Dispose(); // the host disposes the control, not the plugin
 			base.Dispose(disposing);
 		}
 
@@ -155,7 +158,8 @@ namespace GALRALIX.X3E.ThreeDeeViewer
 			const float MAX_DIMENSION = 10000;
 			Vector3 dimensions = bounds.Maximum - bounds.Minimum;
 			float max = Math.Max(dimensions.X, Math.Max(dimensions.Y, dimensions.Z));
-			s.transform.scale = new Vector3((float)(MAX_DIMENSION / max));
+			if (max > 0)
+				s.transform.scale = new Vector3((float)(MAX_DIMENSION / max));
 		}
 
 		void IDisposable.Dispose()
@@ -212,6 +216,11 @@ namespace GALRALIX.X3E.ThreeDeeViewer
 			else
 			{
 				throw new ArgumentException("Unknown command " + parts[1]);
+			}
+			if (node == null)
+			{
+				MessageBox.Show("Error loading file. See Trace window for details.");
+				return null;
 			}
 
 			NormalizeNode(node);

@@ -9,7 +9,6 @@ using System.IO;
 using System.Threading;
 
 using GALRALIX.UI;
-using GALRALIX.UI.ObjectListView;
 using GALRALIX.Win32;
 
 using GALRALIX.X2Core.Text;
@@ -95,7 +94,7 @@ namespace GALRALIX.X3E.BodCompiler
             m_settings.Save(m_editor.settings.currentUserRoot);
         }
 
-        object IX3EditorPlugin.OnCommand(string senderID, string command, params object[] args)
+        object IX3EditorPlugin.OnCommand(string senderID, string command, object[] args)
         {
             if (this.InvokeRequired)
             {
@@ -322,7 +321,7 @@ namespace GALRALIX.X3E.BodCompiler
                 fileView.Cursor = iddle ? Cursors.Default : Cursors.WaitCursor;
                 rbCompile.Enabled = rbDecompile.Enabled = iddle;
                 btnConvert.Text = iddle ? "Convert" : "Abort";
-                m_editor.caption = string.Format("{0}: {1}{2}", ((GALRALIX.IX3ComponentInfo)m_editor.plugin).pluginName, mode, iddle ? "" : " - running");
+                m_editor.caption = string.Format("{0}: {1}{2}", m_editor.plugin.pluginName, mode, iddle ? "" : " - running");
                 toolStripStatusLabel2.Text = iddle ? "" : "Running";
             }
         }
@@ -593,6 +592,7 @@ namespace GALRALIX.X3E.BodCompiler
 
         private void Convert(ThreeDeeConverter bc, ConvertedFile file, string outFileName)
         {
+            bc.errors.Clear();
             if (this.mode == Settings.Mode.compile)
                 Compile(bc, file, outFileName);
             else
@@ -643,8 +643,17 @@ namespace GALRALIX.X3E.BodCompiler
             try
             {
                 inStream = OpenStream(file);
+                if (!inStream.CanSeek) // dropped virtual files
+                {
+                    var copy = new MemoryStream();
+                    inStream.CopyTo(copy);
+                    inStream.Dispose();
+                    inStream = copy;
+                    copy.Position = 0;
+                }
                 var fileType = GetBodType(inStream);
                 inStream.Position = 0;
+                Directory.CreateDirectory(Path.GetDirectoryName(outFileName));
                 using (FileStream outFile = File.OpenWrite(outFileName))
                 {
                     bc.Compile(inStream, outFile, fileType);
@@ -731,7 +740,7 @@ namespace GALRALIX.X3E.BodCompiler
 
         private ThreeDeeConverter.BodFileType GetBodType(Stream file)
         {
-            using (var tok = new Tokenizer(Tokenizer.ParseFlags.Default))
+            using (var tok = new Tokenizer(Tokenizer.ParseFlags.Default | Tokenizer.ParseFlags.typedTokens))
             {
                 tok.Open(file);
                 if (tok.tok.type != BodTokenType.Name)

@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using Compression = System.IO.Compression;
 
 namespace GALRALIX.Net
 {

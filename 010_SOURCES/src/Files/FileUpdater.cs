@@ -121,7 +121,8 @@ namespace GALRALIX.X3E.InternetUpdate {
 
     public void DeletePendingFiles()
     {
-      string deleteFiles = DELETE_FILES;
+      string dir = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
+      string deleteFiles = System.IO.Path.Combine(dir, DELETE_FILES);
       if (System.IO.File.Exists(deleteFiles))
       {
         string[] files = System.IO.File.ReadAllLines(deleteFiles);
@@ -131,7 +132,7 @@ namespace GALRALIX.X3E.InternetUpdate {
           string fileName = System.IO.Path.GetFileName(file);
           try
           {
-            System.IO.File.Delete(System.IO.Path.GetFileName(fileName));
+            System.IO.File.Delete(System.IO.Path.Combine(dir, fileName));
           }
           catch
           {

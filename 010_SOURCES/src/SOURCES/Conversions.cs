@@ -20,11 +20,11 @@ namespace GALRALIX
         {
             double value;
 
-            if (double.TryParse(str, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out value))
+            if (double.TryParse(System.Text.RegularExpressions.Regex.Match(str ?? "", @"^\s*[-+]?[0-9]+").Value, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out value))
             {
                 try
                 {
-                    return (int)value;
+                    return checked((int)value);
                 }
                 catch
                 {

@@ -11,6 +11,7 @@ namespace GALRALIX.X3E.Forms {
 
         private IX3Editor m_editor;
         private GameProfile m_oldProfile;
+        private string m_oldMod;
 
         public ConfigurationWindow( ) {
             InitializeComponent( );
@@ -43,6 +44,7 @@ namespace GALRALIX.X3E.Forms {
             if( tree.Nodes.Count > 0 ) tree.SelectedNode = tree.Nodes[0];
 
             m_oldProfile = Program.settings.gameProfiles.loadedProfile.Clone( );
+            m_oldMod = Program.settings.activeMod;
         }
 
         private void SetCaptionColor( ) {
@@ -160,7 +162,7 @@ namespace GALRALIX.X3E.Forms {
         private ConfigurationWindow.PageProxy currentPage {
             get {
                 if( tree.SelectedNode == null ) return null;
-                return (PageProxy)tree.SelectedNode.Tag;
+                return (PageProxy)tree.SelectedNode.Tag ?? new DummyPageProxy( m_label );
             }
         }
 
@@ -429,13 +431,14 @@ namespace GALRALIX.X3E.Forms {
             this.CanLeavePage( LeaveReason.close );
 
             m_editor.settings.currentUserRoot.SetValue( "SplitterDistance", splitter.SplitterDistance );
-            m_editor.settings.currentUserRoot.SetValue( "LastVisitedPage", currentPage.path );
+            if( currentPage != null ) m_editor.settings.currentUserRoot.SetValue( "LastVisitedPage", currentPage.path );
 
             GameProfile profile = Program.settings.gameProfiles.loadedProfile;
 
             if( profile.langCode != m_oldProfile.langCode ||
                 profile.path != m_oldProfile.path ||
-                profile.version != m_oldProfile.version ) {
+                profile.version != m_oldProfile.version ||
+                Program.settings.activeMod != m_oldMod ) {
                 Program.LoadGameData( );
             }
         }

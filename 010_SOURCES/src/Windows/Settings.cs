@@ -3,10 +3,8 @@ namespace GALRALIX.X3E {
     using System.Windows.Forms;
     using System.Drawing;
     using System.IO;
-    using GALRALIX.Diagnostics;
     using GALRALIX.X2Core;
-    using GALRALIX.Data.XmlSettings;
-    using GALRALIX.Windows.OController;
+    using static GALRALIX.Data.XmlSettings;
     using System.ComponentModel;
     using Microsoft.Win32;
 
@@ -199,7 +197,7 @@ namespace GALRALIX.X3E {
                 case GameVersion.MajorVersion.X2: path = @"SOFTWARE\EgoSoftware\X2"; break;
                 case GameVersion.MajorVersion.X3R: path = @"SOFTWARE\EGOSOFT\X3"; break;
                 case GameVersion.MajorVersion.X3TC:
-                    if (dataFormat.minor == GameVersion.MinorVersion.X3TC)
+                    if (dataFormat.minor != GameVersion.MinorVersion.X3AP)
                         path = @"SOFTWARE\EGOSOFT\X3TC";
                     else
                         path = @"SOFTWARE\EGOSOFT\X3AP";

@@ -4,6 +4,7 @@ namespace GALRALIX.X3E
 	{
 		openFile = 0,
 		menuInvoke = 1,
-		remoteCreate = 2
+		remoteCreate = 2,
+		NewFileTemplate = 3
 	}
 }

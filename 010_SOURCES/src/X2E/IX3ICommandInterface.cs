@@ -9,7 +9,7 @@ namespace GALRALIX.X3E
 		/// <summary>
 		/// Run the given command with the specified list of arguments and return the result.
 		/// </summary>
-		object DoCommand(string command, object[] args);
+		object DoCommand(string command, params object[] args);
 
 		/// <summary>
 		/// Windows plugins feature should close all their windows and release all resources.

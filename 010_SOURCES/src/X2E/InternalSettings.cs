@@ -82,7 +82,7 @@ namespace GALRALIX.X3E
 			string fld = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.ProductName);
 			m_xmlCurrentUserStorage = CreateHive(fld);
 			//2. local machine settings
-			fld = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Application.ProductName);
+			fld = Path.Combine(Environment.GetFolderPath(Environment.OSVersion.Platform == PlatformID.Unix ? Environment.SpecialFolder.LocalApplicationData : Environment.SpecialFolder.CommonApplicationData), Application.ProductName);
 			m_xmlLocalMachineStorage = CreateHive(fld);
 			//3. application instance
 			fld = Application.StartupPath;

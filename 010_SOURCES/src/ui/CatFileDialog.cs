@@ -17,6 +17,7 @@ using GALRALIX.X2Core.HFS;
 using GALRALIX.Properties;
 
 using Path = System.IO.Path;
+using Exception = System.Exception;
 
 namespace GALRALIX.X3E
 {
@@ -373,7 +374,7 @@ namespace GALRALIX.X3E
 			fileView.filter = m_traits;
 
 			m_imageList = CreateImageList(false);
-			m_imageList.Images.Add(Resources.catalog.ToBitmap());
+			m_imageList.Images.Add(GALRALIX.Properties.Resources.catalog.ToBitmap());
 
 			InitView(View.List);
 		}
@@ -384,14 +385,20 @@ namespace GALRALIX.X3E
 
 			l.ColorDepth = ColorDepth.Depth32Bit;
 
-			Icon icn = ImageExtractor.LoadIcon("shell32.dll", 0, large);
-			l.ImageSize = icn.Size;
-			l.Images.Add(icn);
+			Image img = LoadShellImage(0, large, GALRALIX.X3E.Resources.NewDocument);
+			l.ImageSize = img.Size;
+			l.Images.Add(img);
 
-			icn = ImageExtractor.LoadIcon("shell32.dll", 3, large);
-			l.Images.Add(icn);
+			l.Images.Add(LoadShellImage(3, large, GALRALIX.X3E.Resources.Open));
 
 			return l;
+		}
+
+		// shell32 icon, or the built-in image where there is no shell32 (Mono)
+		private static Image LoadShellImage(int index, bool large, MultiIcon builtIn)
+		{
+			Icon icn = ImageExtractor.LoadIcon("shell32.dll", index, large);
+			return icn != null ? icn.ToBitmap() : builtIn.ToImage(large ? new Size(32, 32) : new Size(16, 16));
 		}
 		public DialogResult ShowOpen(IWin32Window owner)
 		{

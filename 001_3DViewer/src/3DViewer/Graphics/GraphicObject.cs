@@ -3,7 +3,7 @@ using System;
 using SlimDX;
 using SlimDX.Direct3D9;
 
-using GALRALIX.SOLVETOR.Engine;
+using static GALRALIX.SOLVETOR.Engine;
 
 namespace GALRALIX.X3E.ThreeDeeViewer.Graphics
 {

@@ -8,6 +8,8 @@ using GALRALIX.X2Core.X2FD;
 using GALRALIX.X2Core.HFS;
 using GALRALIX.SOLVETOR;
 using File = GALRALIX.X2Core.X2FD.File;
+using Path = System.IO.Path;
+using Exception = System.Exception;
 
 namespace GALRALIX.X3E.ThreeDeeViewer.Graphics
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using SlimDX;
 using SlimDX.Direct3D9;
 using GALRALIX.SOLVETOR;
-using GALRALIX.SOLVETOR.Engine;
+using static GALRALIX.SOLVETOR.Engine;
 using GALRALIX.X3E.ThreeDeeViewer.Graphics;
 
 namespace GALRALIX.X3E.ThreeDeeViewer.Graphics
@@ -32,6 +32,7 @@ namespace GALRALIX.X3E.ThreeDeeViewer.Graphics
 			direct =     0x02,
 			light =      0x08,
 			body =       0x40,
+			model =      body,
 			scene =      0x80,
 		}
 
@@ -75,8 +76,11 @@ namespace GALRALIX.X3E.ThreeDeeViewer.Graphics
 			public override void Update(Transformations parentTransform)
 			{
 				// Position and rotation are taken from the default frame.
-				transform.position = frames[0].position;
-				transform.rotation = frames[0].rotation;
+				if (frames.Count > 0)
+				{
+					transform.position = frames[0].position;
+					transform.rotation = frames[0].rotation;
+				}
 
 				base.Update(parentTransform);
 				foreach (Node n in children)

@@ -7,7 +7,6 @@ using GALRALIX.X3E;
 using GALRALIX.X3E.TObjects;
 using GALRALIX.X3E.ObjectProperties;
 using GALRALIX.X3E.UI;
-using GALRALIX.X3E.ApplicationSettings;
 
 namespace GALRALIX.X3E.TFileEditor
 {

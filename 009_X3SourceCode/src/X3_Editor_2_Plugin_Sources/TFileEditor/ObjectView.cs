@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows.Forms;
 
 using GALRALIX.X2Core;
-using GALRALIX.X2Core.FileSystems;
 using GALRALIX.X3E.ObjectProperties;
 using GALRALIX.X3E.TObjects;
 
@@ -583,7 +582,7 @@ namespace GALRALIX.X3E.TFileEditor
 			int  index = 0;
 			if (!m_object.name.isEmpty)
 				index = m_object.name.id + 1;
-			StringResources.String  s = m_container.editor.stringResources.GetString(17, index);
+			GALRALIX.X2Core.StringResources.String  s = m_container.editor.stringResources.GetString(17, index);
 
 			if (s.isEmpty)
 			{

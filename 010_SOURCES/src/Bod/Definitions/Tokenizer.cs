@@ -38,6 +38,7 @@ namespace GALRALIX.X2Core.Text
       "string",
       "unclosedString",
       "comment",
+      "number",
     };
     
     public BodToken(BodTokenType type, string value) {
@@ -70,11 +71,20 @@ namespace GALRALIX.X2Core.Text
   		equal			= 8,
   		quotedString = 16,
   		commentAsToken = 32,
+  		typedTokens = 64,	// numbers come as BodTokenType.number, not ident
 
   		// Common flags
       defaultBod = whitespace | slash | colon,
   		defaultTFile  =  whitespace | slash,
-  		defaultJob  = none
+  		defaultJob  = none,
+
+  		// the names other parts use
+  		Default = defaultBod, None = none, TFile = defaultTFile,
+  		ParseComments = commentAsToken, UseRealValues = none,
+  		SkipComments = slash, Comments = slash, useReservedTokens = slash, SkipUnknown = slash,
+  		SkipWhitespace = whitespace, SkipNewLines = whitespace, ignoreNewLine = whitespace,
+  		ScopingOperators = colon, operators = colon | equal,
+  		Strings = quotedString
   	}
   	
     ParseFlags m_parseFlags = ParseFlags.none;
@@ -82,6 +92,9 @@ namespace GALRALIX.X2Core.Text
     bool       m_inComment = false;
     bool       m_inString = false;
     string     m_oldLine;
+
+    public Tokenizer() : this(ParseFlags.defaultTFile) {
+    }
 
     public Tokenizer(ParseFlags flags) {
       m_parseFlags = flags;
@@ -92,6 +105,10 @@ namespace GALRALIX.X2Core.Text
     }
 
     void Add(int line, int col, BodTokenType type, string str) {
+      double number;
+      if (type == BodTokenType.ident && (m_parseFlags & ParseFlags.typedTokens) > 0 &&
+          double.TryParse(str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number))
+        type = BodTokenType.number;
       var token = new BodToken(type, str);
       token.coords = new Point(col, line);
       m_tokens.Add(token);

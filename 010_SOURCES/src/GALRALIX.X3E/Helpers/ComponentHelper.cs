@@ -1,17 +1,16 @@
 using System;
 using System.Windows.Forms;
 using System.Xml.XPath;
-using GALRALIX.X2GameControl;
-using GALRALIX.X3.UIControl;
-using GALRALIX.X2Core.Components;
 
 namespace GALRALIX.X3E
 {
-    class X3ECompoenent:ComponentInfo
+    class X3EComponent:ComponentInfo
     {
-        public X3ECompoenent()
+        public X3EComponent()
         {
             pluginID="X3Editor";
+            pluginName=Application.ProductName;
+            pluginVersion=GetType().Assembly.GetName().Version;
             m_isExternal=true;
             pluginWebUrl="x3e2.plugins.example";
             updateUrls.Add("modhost.example/install/x3e2/updates/X3Editor.xml");
@@ -26,7 +25,7 @@ namespace GALRALIX.X3E
 
     public interface IX3GameStringProvider
     {
-        GALRALIX.X2Core.StringResources stringResources
+        GALRALIX.X2Core.StringResources.Resources stringResources
         {
             get;
         }

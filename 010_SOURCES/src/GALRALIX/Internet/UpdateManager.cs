@@ -338,7 +338,7 @@ namespace GALRALIX.X3E.InternetUpdate
 			catch (Exception e)
 			{
 				log.Write(null, "Error while updating: {0}", e.Message);
-				MessageBox.Show(Program.mainWindow, "There was an error while performing automatic update:\n\n" + e.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				Program.mainWindow.Invoke((MethodInvoker)delegate { MessageBox.Show(Program.mainWindow, "There was an error while performing automatic update:\n\n" + e.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error); });
 				return;
 			}
 
@@ -365,7 +365,7 @@ namespace GALRALIX.X3E.InternetUpdate
 			files = null;
 			//first stage - determine best url for each component
 			foreach (ComponentDownloadInfo c in componentStats)
-				c.updateUrls = new UriList(bhf.GetHostsByResponseTime(c.component.updateUrls, c.log));
+				c.updateUrls = new UriList(bhf.GetHostsByResponseTime(c.component.updateUrls.ConvertAll(ServerUri), c.log));
 
 			GetComponents();
 
@@ -428,12 +428,12 @@ namespace GALRALIX.X3E.InternetUpdate
 							fd.name = fv.fileName;
 							fv.fileName = GzFile.TrimGzExtension(fv.fileName);
 							fd.tag = new FileWithStatus(fv, true);
-							m_downloadedFiles[fd.name] = fd;
+							lock (m_downloadedFiles) m_downloadedFiles[fd.name] = fd;
 						}
 						else
 						{
-							if (!CreateUpdateDir()) return;
-							m_downloadedFiles[fv.fileName] = null;
+							if (!CreateUpdateDir()) { m_abort = true; break; }
+							lock (m_downloadedFiles) m_downloadedFiles[fv.fileName] = null;
 							lock (downloads)
 							{
 								downloads.Add(fv.fileName, fv.uris[0], new FileWithStatus(fv));
@@ -637,7 +637,7 @@ namespace GALRALIX.X3E.InternetUpdate
 					bad = false; //no more mirrors
 			}
 			if(!bad)
-				m_downloadedFiles[origName] = file;
+				lock (m_downloadedFiles) m_downloadedFiles[origName] = file;
 		}
 
 		Stream DecompressStream(Stream input)
@@ -805,6 +805,7 @@ namespace GALRALIX.X3E.InternetUpdate
 			do
 			{
 				cnt = 0;
+				lock (m_downloadedFiles)
 				foreach(var p in m_downloadedFiles)
 				if (p.Value == null)
 					cnt++;
@@ -911,7 +912,7 @@ namespace GALRALIX.X3E.InternetUpdate
 		{
 			if (url.MoveNext() == false) return false;
 			componentException = null;
-			componentRequest = HttpRequest.Create(url.Current);
+			componentRequest = HttpRequest.Create(ServerUri(new Uri(url.Current)));
 			componentsDownloadedEvent.Reset();
 			componentRequest.BeginGetResponse(ComponentsProgressCallback, url);
 			return true;
@@ -991,6 +992,15 @@ namespace GALRALIX.X3E.InternetUpdate
 		public List<ComponentListLoader.NewComponentInfo> availableComponents { get; private set; }
 
 		public Exception componentException { get; private set; }
+
+		// "UpdateServer" in settings.xml beside the exe (e.g. the stand-in stubs/UpdateServer) replaces the *.example hosts.
+		static Uri ServerUri(Uri u)
+		{
+			SettingsKey k = Program.settings.currentAppInstanceRoot.OpenSubKey(SETTINGS_ROOT);
+			string server = (k == null) ? "" : k.GetStringValue("UpdateServer");
+			if (server == "" || !u.Host.EndsWith(".example")) return u;
+			return new Uri(new Uri(server), Path.GetFileName(u.AbsolutePath));
+		}
 
 		private static readonly List<string> COMPONENTS_URLS = new List<string>() { "http://plugins-host.example/install/x3e2/updates/components.xml" };
 

@@ -6,6 +6,13 @@ namespace GALRALIX.X3E.ObjectProperties
         number,
         floatNumer,
         list,
-        readOnly
+        readOnly,
+        PrivateString,
+
+        Text = text, String = text, MultiLine = text,
+        Number = number, Int = number, Integer = number, integer = number, PROPERTY_TYPE_INTEGER = number,
+        Float = floatNumer, Real = floatNumer, real = floatNumer, Single = floatNumer, Distance = floatNumer, PROPERTY_TYPE_REAL = floatNumer,
+        List = list, StringList = list, ComboList = list, Name = list,
+        ReadOnly = readOnly, ReadOnlyString = readOnly, View = readOnly
     }
 }

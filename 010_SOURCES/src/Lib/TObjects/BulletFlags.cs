@@ -19,6 +19,9 @@ namespace GALRALIX.X3E.TObjects
         drainWeapons = 1024,
         damageOverTime = 2048,
         fragmentation = 4096,
-        chargedWeapon = 8192
+        chargedWeapon = 8192,
+
+        UseAmmo = useAmmo, Reduce = reduceSpeed, DrainWeapons = drainWeapons,
+        DamageOverTime = damageOverTime, Fragmentation = fragmentation, Chargable = chargedWeapon
     }
 }

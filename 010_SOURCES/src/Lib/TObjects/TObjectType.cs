@@ -14,6 +14,9 @@ namespace GALRALIX.X3E.TObjects
         dock,
         special,
         gate,
-        wreck
+        wreck,
+
+        Laser = laser, Energy = laser, Missile = missile, Ship = ship, Cockpit = cockpit,
+        Ware = ware, OT_WARE = ware, Shield = shield, Bullet = bullet
     }
 }

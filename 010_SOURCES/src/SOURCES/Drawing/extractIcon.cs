@@ -26,13 +26,21 @@ namespace GALRALIX.Drawing
         public static Icon LoadIcon(string fileName, int ordinal, bool large)
         {
             IntPtr p;
-            if (large)
+            try
             {
-                ExtractIconEx(fileName, ordinal, out p, IntPtr.Zero, 1);
+                if (large)
+                {
+                    ExtractIconEx(fileName, ordinal, out p, IntPtr.Zero, 1);
+                }
+                else
+                {
+                    ExtractIconEx(fileName, ordinal, IntPtr.Zero, out p, 1);
+                }
             }
-            else
+            catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
             {
-                ExtractIconEx(fileName, ordinal, IntPtr.Zero, out p, 1);
+                // no shell32 (Mono): the file's associated icon
+                return System.IO.File.Exists(fileName) ? Icon.ExtractAssociatedIcon(fileName) : null;
             }
 
             return (p != IntPtr.Zero) ? Icon.FromHandle(p) : null;

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using GALRALIX.Serialization;
 using GALRALIX.Win32;
 
 namespace GALRALIX.Win32

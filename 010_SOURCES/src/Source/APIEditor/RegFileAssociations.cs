@@ -54,7 +54,11 @@ namespace GALRALIX.X3E.Config {
 		private static extern void SHChangeNotify(int wEventId, uint uFlags, IntPtr dwItem1, IntPtr dwItem2);
 
 		public static void ShellAssociationChangeNotify() {
-			SHChangeNotify(SHCNE_ASSOCCHANGED, 0x00000000, IntPtr.Zero, IntPtr.Zero);
+			try {
+				SHChangeNotify(SHCNE_ASSOCCHANGED, 0x00000000, IntPtr.Zero, IntPtr.Zero);
+			}
+			catch (DllNotFoundException) {	// no shell32 (Mono): nothing to notify
+			}
 		}
 	}
 }

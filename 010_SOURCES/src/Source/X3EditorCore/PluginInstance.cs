@@ -29,7 +29,7 @@ namespace GALRALIX.X3E {
 			m_instance = null;
 		}
 
-		public object DoCommand(string command, object[] args) {
+		public object DoCommand(string command, params object[] args) {
 			Assert();
 			return m_instance.DoCommand(command, args);
 		}

@@ -4,6 +4,22 @@ using System.IO;
 namespace GALRALIX.X2Core.HFS
 {
 	/// <summary>
+	/// Base of the errors of the hierarchical file system.
+	/// </summary>
+	public class HfsException : ApplicationException
+	{
+		public HfsException()
+		{
+		}
+
+		public HfsException(string message)
+			:
+			base(message)
+		{
+		}
+	}
+
+	/// <summary>
 	/// Thrown while applying structural changes if the file system type forbids such operations.
 	/// See FileSystem, structure config element
 	/// </summary>

@@ -11,7 +11,9 @@ namespace GALRALIX.X2Core.HFS
 	{
 		none = 0,
 		fixedStructure = 1,
+		readOnlyMask = 2,
 		readOnly = 3,
+		ReadOnly = readOnly,
 	}
 
 	/// <summary>
@@ -21,6 +23,7 @@ namespace GALRALIX.X2Core.HFS
 	public enum CompressionType
 	{
 		none,//uncompressed
+		None = none,
 		pck,//use .pck algorithm
 		deflate
 	}
@@ -32,6 +35,7 @@ namespace GALRALIX.X2Core.HFS
 	public enum HfsNodeKind
 	{
 		file=1,
+		File = file,
 		directory=2,
 		any = 3
 	}
@@ -42,7 +46,10 @@ namespace GALRALIX.X2Core.HFS
 	public enum HfsNodeType
 	{
 		file,
-		directory
+		directory,
+		File = file,
+		Directory = directory,
+		folder = directory
 	}
 
 	/// <summary>
@@ -61,7 +68,9 @@ namespace GALRALIX.X2Core.HFS
 	{
 		match,
 		wildcard,
-		regexp
+		regexp,
+		/// <summary>Wildcard search that leaves directories out.</summary>
+		ExcludeDirs
 	}
 
 	/// <summary>

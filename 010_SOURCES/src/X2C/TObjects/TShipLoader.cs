@@ -49,6 +49,7 @@ namespace GALRALIX.X3E.TObjects
 			ship.cargoMin = LoadIntVal("cargoMin");
 			ship.cargoMax = LoadIntVal("cargoMax");
 			ship.wareListID = LoadIntVal("wareListID");
+			ship.turrets.Add(new TShip.Turret(0, TShip.TurretPosition.Cockpit));
 			for (int i = 0; i < 6; ++i)
 			{
 				ship.turrets.Add(new TShip.Turret(LoadIntVal("cockpit index"), (TShip.TurretPosition)LoadIntVal("turret position")));
@@ -98,7 +99,7 @@ namespace GALRALIX.X3E.TObjects
 			if(tg>0)
 			{
 				if (ship.turrets.Count == 0)
-					ship.turrets.Add(new TShip.Turret(0, TShip.TurretPosition.cockpit));
+					ship.turrets.Add(new TShip.Turret(0, TShip.TurretPosition.Cockpit));
 			}
 			int index = 0;
 			try

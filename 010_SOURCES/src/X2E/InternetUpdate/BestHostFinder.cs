@@ -71,7 +71,16 @@ namespace GALRALIX.X3E.InternetUpdate
 			internal void PingAsync(int timeout)
 			{
 				log.Write("Pinging {0}...", uri.Host);
-				ping.SendAsync(uri.Host, timeout);
+				try
+				{
+					ping.SendAsync(uri.Host, timeout);
+				}
+				catch (Exception e) //Mono resolves the host before sending and throws instead of completing with an error
+				{
+					roundTime = Int32.MaxValue;
+					log.Write("Ping {0}: {1}", uri.Host, e.Message);
+					finished = true;
+				}
 			}
 
 			public void Dispose()

@@ -7,31 +7,10 @@ using System.Globalization;
 using System.Windows.Forms;
 using GALRALIX.X3E.TObjects;
 using GALRALIX.UI;
+using GALRALIX.X3E.ObjectProperties;
 
 namespace GALRALIX.X3E.TObjects
 {
-	#region Interfaces
-	public interface IPropertyResolver
-	{
-		IList<String> GetPossibleValues(ObjectProperty prop);
-		Object ConvertValueToFriendly(ObjectProperty prop, String value);
-		Object ConvertFriendlyToValue(ObjectProperty prop, String value);
-		Boolean ConvertValueToListIndex(ObjectProperty prop, Object value, ref Int32 index);
-		Object ConvertListIndexToValue(ObjectProperty prop, Int32 index);
-		void CheckValue(ObjectProperty property, Object value);
-	}
-	#endregion
-
-	#region Enums
-	public enum ObjectPropertyType { 
-		text, 
-		number,
-		floatNumer,
-		list,
-		readOnly
-	}
-	#endregion
-
 	public class PropertyEditDialog : Form
 	{
 
@@ -69,7 +48,7 @@ namespace GALRALIX.X3E.TObjects
 			Object val;
 			if (value.value is Enum)
 			{
-				 val = (Int32)(Enum)(value.value);
+				 val = Convert.ToInt32(value.value);
 			}
 			else val = value.value;
 
@@ -122,6 +101,7 @@ namespace GALRALIX.X3E.TObjects
 				case ObjectPropertyType.floatNumer:
 					typeName = "float"; break;
 				case ObjectPropertyType.text:
+				case ObjectPropertyType.PrivateString:
 					typeName = "string"; break;
 				default:
 					typeName = null; break;
@@ -253,6 +233,7 @@ namespace GALRALIX.X3E.TObjects
 					switch (m_value.type)
 					{
 						case ObjectPropertyType.text:
+						case ObjectPropertyType.PrivateString:
 							m_value.value = valueEdit.Text;
 							break;
 						case ObjectPropertyType.number:

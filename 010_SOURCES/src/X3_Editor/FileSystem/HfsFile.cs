@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 
-using X2FD;
-
 namespace GALRALIX.X2Core.HFS
 {
     /// <summary>
@@ -194,9 +192,9 @@ namespace GALRALIX.X2Core.HFS
         void Rename(string parentFullPath, string name)
         {
             if ((constraints & HfsConstraints.fixedStructure) != 0)
-                throw new HfsReadonlyException();
+                throw new HfsFixedStructureException();
 
-            string newPath = Path.Combine(parentFullPath, name);
+            string newPath = Combine(parentFullPath, name);
             X2FD.File.Rename(m_realName, newPath);
             m_realName = newPath;
             this.name = name;

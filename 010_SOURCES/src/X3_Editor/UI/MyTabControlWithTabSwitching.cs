@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace GALRALIX.X3E.UI
 {
-    internal class MyTabControlWithTabSwitching : EventTabControl
+    internal class MyTabControlWithTabSwitching : CloseableTabControl
     {
         bool switching;
         int originalTabIndex;

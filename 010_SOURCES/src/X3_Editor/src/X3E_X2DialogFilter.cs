@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.IO;
 using System.Drawing.Design;
 using GALRALIX.X2Core.X2FD;
-using GALRALIX.X2Core.X2FDC;
 using GALRALIX.Text;
 
 namespace GALRALIX.X3E
@@ -91,7 +90,7 @@ namespace GALRALIX.X3E
 			{
 				Show(fileName, browseMode);
 			}
-			catch (Exception e)
+			catch (System.Exception e)
 			{
 				MessageBox.Show(m_owner, e.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Stop);
 			}
@@ -193,7 +192,7 @@ namespace GALRALIX.X3E
 		{
 			var filedlg = sender as FileDialog;
 			var name = filedlg.FileName;
-			if (File.Exists(name) && !IsFileCatalog(name))
+			if (System.IO.File.Exists(name) && !IsFileCatalog(name))
 			{
 				if (MessageBox.Show(m_owner, string.Format("{0} already exists.\nDo you want to replace it?", name), caption, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
 					e.Cancel = true;

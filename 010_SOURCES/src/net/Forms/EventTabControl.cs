@@ -66,7 +66,15 @@ namespace GALRALIX.X3E.UI {
 			return HitTest(pt.X, pt.Y);
 		}
 		public TabPage HitTest(int x, int y) {
-			if (TabPages.Count > 0) {
+			if (TabPages.Count > 0 && Type.GetType("Mono.Runtime") != null) {
+				//Mono's user32 SendMessage does nothing: hit-test the tab rectangles
+				for (int i = 0; i < TabPages.Count; i++) {
+					if (GetTabRect(i).Contains(x, y)) {
+						return TabPages[i];
+					}
+				}
+			}
+			else if (TabPages.Count > 0) {
 				TCHITTESTINFO tcHit = new TCHITTESTINFO(x, y);
 				int ndx = SendMessage(Handle, TabMessage.TCM_HITTEST, IntPtr.Zero, ref tcHit);
 				if (ndx != -1 && (tcHit.flags & (HitTestFlags.onItem)) > 0) {

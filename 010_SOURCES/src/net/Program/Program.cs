@@ -11,7 +11,6 @@ using System.Windows.Forms;
 using System.Threading;
 using GALRALIX.X2Core;
 using GALRALIX.X2Core.HFS;
-using GALRALIX.X2Core.StringResources;
 using GALRALIX.X3E.Config;
 using GALRALIX.X3E.Config.Pages;
 using GALRALIX.X3E.Forms;
@@ -39,7 +38,7 @@ namespace GALRALIX.X3E {
 		public static RegisteredPluginList registeredPlugins = new RegisteredPluginList();
 		public static SettingsPageList settingsPages = new SettingsPageList();
 		public static InternalSettings settings = new InternalSettings();
-		public static Resources stringResources = new Resources();
+		public static GALRALIX.X2Core.StringResources.Resources stringResources = new GALRALIX.X2Core.StringResources.Resources();
 		public static TFileRepository typeFiles = new TFileRepository();
 		public static UpdateManager updateManager = new UpdateManager();
 
@@ -146,9 +145,8 @@ namespace GALRALIX.X3E {
 			System.Threading.Thread.Sleep(200);
 			splash.Stop();
 
-			updateManager.CheckForNewVersionsIfNeeded();
-
 			mainWindow = new MainWindow();
+			updateManager.CheckForNewVersionsIfNeeded();
 			Application.Run(mainWindow);
 			mainWindow = null;
 
@@ -172,6 +170,7 @@ namespace GALRALIX.X3E {
 
 			if (updateManager.restartRequired && !osShuttingDown) {
 				ProcessStartInfo info = new ProcessStartInfo(Application.ExecutablePath, "--wait:2");
+				if (Type.GetType("Mono.Runtime") != null) info = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName, "\"" + Application.ExecutablePath + "\" --wait:2");
 				Process.Start(info);
 			}
 		}
@@ -353,11 +352,11 @@ namespace GALRALIX.X3E {
 		}
 
 		private static void LoadGameStrings() {
-			int langCode = settings.gameProfiles.startupProfile.langCode;
+			int langCode = settings.gameProfiles.loadedProfile.langCode;
 			stringResources.langID = langCode;
 
 			string pattern;
-			if (settings.dataFormat.major >= 4) {
+			if ((int)settings.dataFormat.major >= 4) {
 				pattern = String.Format(@"t\*-L{0:000}", langCode);
 			}
 			else {
@@ -368,7 +367,7 @@ namespace GALRALIX.X3E {
 
 			IEnumerable<HfsNode> files = fileSystem.Find(pattern, HfsFindOption.wildcard);
 			foreach (HfsFile file in files) {
-				if (settings.dataFormat.major >= 4) {
+				if ((int)settings.dataFormat.major >= 4) {
 					string[] parts = file.name.Split('-');
 					int number = Conversion.atoi(parts[0]);
 					
@@ -413,7 +412,7 @@ namespace GALRALIX.X3E {
 			foreach (ComponentInfo item in components) {
 				SettingsKey subKey = key.OpenSubKey(item.pluginID);
 				if (subKey != null) {
-					Version version = Version.SafeParse(subKey.GetStringValue("version", "0"));
+					Version version = Version2.SafeParse(subKey.GetStringValue("version", "0"));
 					if (version > item.pluginVersion) {
 						item.pluginVersion = version;
 					}

@@ -23,7 +23,7 @@ namespace GALRALIX.X3E.TFileEditor
 		/// <summary>
 		/// Constructor, caches some values for speed
 		/// </summary>
-		public CommonValues(Resources strings)
+		public CommonValues(GALRALIX.X2Core.StringResources.Resources strings)
 		{
 			SIZE_NAMES = new string[] 
 			{
@@ -43,7 +43,7 @@ namespace GALRALIX.X3E.TFileEditor
 		{
 			public List<String> strings = null;
 			public List<string> names;
-			public void Init(Resources strings)
+			public void Init(GALRALIX.X2Core.StringResources.Resources strings)
 			{
 				this.strings = new List<String>(RACE_COUNT);
 				names = new List<string>(RACE_COUNT);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using GALRALIX.X3E.ObjectProperties;
-using GALRALIX.X3E.ObjectProperties.X3;
 using GALRALIX.X3E.TObjects;
 using System.IO;
 using GALRALIX.X2Core.StringResources;
@@ -80,7 +79,7 @@ namespace GALRALIX.X3E.TFileEditor
 
 	interface ITFileViewDescriptor
 	{
-		bool CanLoadFile(String fileName);
+		bool CanLoadFile(string fileName);
 		ITFileViewInstance CreateInstance();
 	}
 
@@ -90,7 +89,7 @@ namespace GALRALIX.X3E.TFileEditor
 		SettingsKey pluginKey { get; }
 		IX3Editor editor { get; }
 		bool dirty { get; set; }
-		String fileStartingComment { get; }
+		string fileStartingComment { get; }
 		MenuStrip mainMenu { get; }
 
 		void ObjectChanged();

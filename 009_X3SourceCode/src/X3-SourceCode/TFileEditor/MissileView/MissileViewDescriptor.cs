@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using GALRALIX.X3E.TObjects;
 using GALRALIX.X3E.ObjectProperties;
-using GALRALIX.X3E.ObjectProperties.X3;
 
 namespace GALRALIX.X3E.TFileEditor
 {

@@ -96,7 +96,7 @@ namespace GALRALIX.X3E.TObjects
                     list.Add(ret);
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 throw new ApplicationException(
                     string.Format("Error loading object {0}:\n\n{1}", i, ex.Message), ex);

@@ -1,5 +1,4 @@
 using System;
-using GALRALIX.Win;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;

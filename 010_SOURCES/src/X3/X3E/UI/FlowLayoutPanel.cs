@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using System.Drawing;
-using GALRALIX.Win;
 
 namespace GALRALIX.X3E.UI
 {

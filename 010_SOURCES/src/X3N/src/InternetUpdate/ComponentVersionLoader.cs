@@ -45,7 +45,7 @@ namespace GALRALIX.X3E.InternetUpdate {
 					if (element.name == "version") {
 						state = State.inVersion;
 						m_actVersion = new ComponentVersion();
-						m_actVersion.version = Version.SafeParse(element.GetAttribute("id"));
+						m_actVersion.version = Version2.SafeParse(element.GetAttribute("id"));
 						m_componentChain.Add(m_actVersion);
 					}
 					break;
@@ -67,7 +67,7 @@ namespace GALRALIX.X3E.InternetUpdate {
 
 		private void CheckXmlVersion(string version) {
 			if (version == null) version = "";
-			if (Version.SafeParse(version) > MAX_SUPPORTED_XML_VERSION)
+			if (Version2.SafeParse(version) > MAX_SUPPORTED_XML_VERSION)
 				throw new System.ApplicationException("File version is too high and not supported by this version of program.");
 		}
 

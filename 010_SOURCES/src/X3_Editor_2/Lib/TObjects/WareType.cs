@@ -8,5 +8,6 @@ namespace GALRALIX.X3E.TObjects
         mineral,
         technology,
         natural,
+        WT_AMMUNITION,
     }
 }

@@ -4,7 +4,7 @@ using System.Diagnostics;
 using GALRALIX.X3E.ThreeDeeViewer.Graphics;
 using System.Collections.Generic;
 using SlimDX.Direct3D9;
-using GALRALIX.X3E.ThreeDeeViewer.Graphics.BinaryLoader;
+using static GALRALIX.X3E.ThreeDeeViewer.Graphics.BinaryLoader;
 
 namespace GALRALIX.X3E.ThreeDeeViewer
 {
@@ -93,6 +93,9 @@ namespace GALRALIX.X3E.ThreeDeeViewer
 					Trace.AddError(
 						"Error loading model '{0}': file doesn't exist.", name);
 				}
+			}
+			catch (GALRALIX.X2Core.HFS.HfsFileNotFoundException) {
+				Trace.AddError("Error loading model '{0}': file doesn't exist.", name);
 			}
 			catch (GALRALIX.X2Core.X2FD.Exception e) {
 				Trace.AddError("Error opening file '{0}': {1}", name, e.Message);
@@ -218,7 +221,7 @@ namespace GALRALIX.X3E.ThreeDeeViewer
 
 			if (result != null) {
 				foreach (Scene.Node node in result) {
-					if ((node.flags & (uint)NodeFlags.multipart) != 0) {
+					if (((uint)node.flags & (uint)NodeFlags.multipart) != 0) {
 						Scene part = null;
 						try {
 							part = GetScene(node.resourceName);

@@ -1363,7 +1363,7 @@ namespace GALRALIX.X3E.TFileEditor.Ships
 				case "class":
 				{
 					// get index of class
-					int I = (m_container.fileVersion >= 50) ? ClassNames.CLASS_IDS.IndexOf(ship.shipClass) : ClassNames.CLASS_STRING_IDS.IndexOf(ship.shipClass.atoi());
+					int I = (m_container.fileVersion >= 50) ? ClassNames.CLASS_IDS.IndexOf(ship.shipClass) : ClassNames.CLASS_STRING_IDS.IndexOf(Conversion.atoi(ship.shipClass));
 					return (I >= 0) ? m_classNames.names[I] : ship.shipClass;
 				}
 				
@@ -1372,7 +1372,7 @@ namespace GALRALIX.X3E.TFileEditor.Ships
 					if(m_container.fileVersion < 50)
 					{
 						// get index
-						int i = ship.subtype.atoi();
+						int i = Conversion.atoi(ship.subtype);
 						return (i >= 0 && i < SHIP_SUBTYPES.Count) ? SHIP_SUBTYPES[i] : ship.subtype;
 					}
 					else
@@ -1678,7 +1678,7 @@ namespace GALRALIX.X3E.TFileEditor.Ships
 		private void tlasersLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
 			// Find TLaser
-			HfsFile target = m_container.editor.fileSystem.FindFirst("types\\TLaser", HfsNodeKind.File) as HfsFile;
+			HfsFile target = m_container.editor.fileSystem.FindFirst("types\\TLaser", HfsNodeKind.file) as HfsFile;
 			
 			if(target != null)
 			{
@@ -1692,7 +1692,7 @@ namespace GALRALIX.X3E.TFileEditor.Ships
 		private void tmissilesLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
 			// Find TMissiles
-			HfsFile target = m_container.editor.fileSystem.FindFirst("types\\TMissiles", HfsNodeKind.File) as HfsFile;
+			HfsFile target = m_container.editor.fileSystem.FindFirst("types\\TMissiles", HfsNodeKind.file) as HfsFile;
 			
 			if(target != null)
 			{
@@ -2365,17 +2365,17 @@ namespace GALRALIX.X3E.TFileEditor.Ships
 			else if((ObjectProperty)val == PROP_ROT_X)
 			{
 				// update rotation vector
-				selectedShip.rotation.x = (float)val.value;
+				selectedShip.rotation.x = Convert.ToSingle(val.value);
 			}
 			else if((ObjectProperty)val == PROP_ROT_Y)
 			{
 				// update rotation vector
-				selectedShip.rotation.y = (float)val.value;
+				selectedShip.rotation.y = Convert.ToSingle(val.value);
 			}
 			else if((ObjectProperty)val == PROP_ROT_Z)
 			{
 				// update rotation vector
-				selectedShip.rotation.z = (float)val.value;
+				selectedShip.rotation.z = Convert.ToSingle(val.value);
 			}
 			
 			m_container.ObjectChanged();

@@ -1,7 +1,7 @@
 using System;
 using System.Reflection;
 
-namespace GALRALIX.X3E.TObjects {
+namespace GALRALIX.X3E.ObjectProperties {
 	public class ObjectPropertyUnit {
 		protected ObjectPropertyType m_type;
 		public ObjectPropertyType type { get { return this.m_type; } }
@@ -47,6 +47,7 @@ namespace GALRALIX.X3E.TObjects {
 		}
 		
 		public static bool operator==(ObjectPropertyUnit a, ObjectPropertyUnit b) {
+			if ((object)a == null || (object)b == null) return (object)a == (object)b;
 			return a.type == b.type && a.translatedType == b.translatedType && a.unitName == b.unitName;
 		}
 		public static bool operator!=(ObjectPropertyUnit a, ObjectPropertyUnit b) {
@@ -103,6 +104,9 @@ namespace GALRALIX.X3E.TObjects {
 			this.m_unit = unit;
 		}
 
+		public ObjectProperty(string friendlyName) : this(friendlyName, ObjectPropertyType.text) {
+		}
+
 		public ObjectProperty(string friendlyName, ObjectPropertyType type) {
 			this.m_name = friendlyName;
 			this.m_unit = new ObjectPropertyUnit(type);
@@ -122,6 +126,7 @@ namespace GALRALIX.X3E.TObjects {
 		}
 
 		public static bool operator ==(ObjectProperty a, ObjectProperty b) {
+			if ((object)a == null || (object)b == null) return (object)a == (object)b;
 			return a.unit == b.unit && a.name == b.name;
 		}
 
@@ -144,6 +149,7 @@ namespace GALRALIX.X3E.TObjects {
 	public class ObjectValue : ObjectProperty {
 		private object m_val;
 		private MyMemberInfo m_memberHandle;//this can be FieldInfo or PropertyInfo
+		public object tag;
 		
 		private bool gotObjectRef { get { return m_memberHandle != null; } }
 

@@ -8,7 +8,7 @@ namespace GALRALIX.X3E.UI {
 	/// <summary>
 	/// This control only works with panels docked to right hand side of tab-control
 	/// </summary>
-	public class ClosablePanel : ContainerControl {
+	public class CloseablePanel : ContainerControl {
 		private System.ComponentModel.IContainer components;
 
 		#region close button class
@@ -85,7 +85,7 @@ namespace GALRALIX.X3E.UI {
 
 		
 		#region resize positions layout class
-		private ClosablePanel.MyLayout m_layout;
+		private CloseablePanel.MyLayout m_layout;
 
 		private class MyLayout : LayoutEngine {
 			private ContainerControl m_owner;
@@ -153,8 +153,8 @@ namespace GALRALIX.X3E.UI {
 			get { return btnClose.size.Height; }
 		}
 
-		public ClosablePanel() {
-			this.btnClose = new ClosablePanel.CloseButton();
+		public CloseablePanel() {
+			this.btnClose = new CloseablePanel.CloseButton();
 			this.btnClose.parent = this;
 			this.btnClose.Click += new EventHandler(btnClose_Click);
 			this.InitializeComponent();
@@ -180,7 +180,7 @@ namespace GALRALIX.X3E.UI {
 		public override LayoutEngine LayoutEngine {
 			get {
 				if (this.m_layout == null) {
-					this.m_layout = new ClosablePanel.MyLayout(this, this.btnClose.size.Height);
+					this.m_layout = new CloseablePanel.MyLayout(this, this.btnClose.size.Height);
 				}
 				return m_layout;
 			}
