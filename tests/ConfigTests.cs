@@ -6,6 +6,7 @@ using GALRALIX.IO;
 using GALRALIX.X3E;
 using GALRALIX.X3E.Config;
 using GALRALIX.X3E.Config.Pages;
+using GALRALIX.X3E.Forms;
 using GALRALIX.X3E.StaticPlugins;
 using Xunit;
 

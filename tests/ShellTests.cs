@@ -145,6 +145,7 @@ public class ShellTests
 
 		Assert.NotNull(Program.registeredPlugins["ShellCompiled"]);
 		Assert.Contains(Program.pluginCreateErrors, e => e.Contains("BadDescriptor") && e.Contains("Boom"));
+		Program.pluginCreateErrors.Clear();
 	}
 
 	[Fact]
@@ -156,10 +157,14 @@ public class ShellTests
 		string other = Uri.UnescapeDataString(cwd.MakeRelativeUri(new Uri(WriteFile("other.tst"))).ToString());
 		Program.settings.sessions.activeSession = null;
 		Program.commandLine = Program.CreateCmdLineParser().Parse(String.Format("x \"{0}\" \"{1}\"", jobs, other));
+		Program.pluginCreateErrors.Add("Error loading plugin file 'Broken.plugin'");
+		Func<int> asked = Answer(DialogResult.OK);
 		using (MainWindow window = new MainWindow())
 		{
 			window.Show();
 			Application.DoEvents();
+			Assert.Equal(1, asked());
+			Assert.Empty(Program.pluginCreateErrors);
 			TabControl tabs = window.Controls.OfType<TabControl>().Single();
 			PrivatePluginInstance[] instances = tabs.TabPages.Cast<TabPage>().Select(p => (PrivatePluginInstance)p.Tag).ToArray();
 

@@ -13,6 +13,16 @@ using Bin = GALRALIX.X3E.ThreeDeeViewer.Graphics.BinaryLoader;
 
 public class ThreeDeeViewerTests
 {
+	// the plugin is ThreeDeeViewer.plugin, which the runtime does not probe for
+	static ThreeDeeViewerTests()
+	{
+		AppDomain.CurrentDomain.AssemblyResolve += (s, e) => {
+			string path = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ThreeDeeViewerTests).Assembly.CodeBase).LocalPath),
+				new System.Reflection.AssemblyName(e.Name).Name + ".plugin");
+			return File.Exists(path) ? System.Reflection.Assembly.Load(File.ReadAllBytes(path)) : null;
+		};
+	}
+
 	// big-endian writer for BOB1/CUT1 bytes
 	class Writer : MemoryStream
 	{
@@ -122,7 +132,7 @@ public class ThreeDeeViewerTests
 		Model.Material6 mat = (Model.Material6)Assert.Single(model.materials);
 		Assert.Equal("hull", mat.small.texture);
 		Assert.Equal(255, mat.small.ambient.R);
-		Assert.Equal(255, mat.small.specular.B); // 300 clamped
+		Assert.Equal(255, mat.small.specular.R); // 300 clamped
 		Assert.Equal(2, model.mesh.Count);
 		Assert.Equal(Model.VertexIndices.Flags.cockpit, model.mesh[0].indices[0].flags);
 		Assert.Equal(3, model.mesh[0].indices[0][0].count);

@@ -181,6 +181,23 @@ public class UpdateTests : IDisposable
 	}
 
 	[Fact]
+	public void StartCheckFollowsFrequency()
+	{
+		m_component.pluginVersion = new Version(1, 1, 0, 0);
+		m_manager.versionCheckFrequency = UpdateManager.CheckFrequency.weekly;
+		m_manager.lastVersionCheckTime = DateTime.Now.AddDays(-2);
+		m_manager.CheckForNewVersionsIfNeeded();
+		m_manager.Join();
+		Assert.Empty(m_manager.log);
+
+		m_manager.versionCheckFrequency = UpdateManager.CheckFrequency.daily;
+		m_manager.CheckForNewVersionsIfNeeded();
+		m_manager.Join();
+		Assert.Contains("versions are the same.", Log());
+		Assert.True(m_manager.lastVersionCheckTime > DateTime.Now.AddMinutes(-1));
+	}
+
+	[Fact]
 	public void PendingDeletesAreReadFromTheProgramFolder()
 	{
 		string cwd = Environment.CurrentDirectory, locked = Path.Combine(m_exeDir, "x3e-pending.tmp");

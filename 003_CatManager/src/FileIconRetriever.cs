@@ -160,6 +160,8 @@ namespace GALRALIX.X3E.CatManager
 		void LoadSystemExtensions()
 		{
 			var root = Registry.ClassesRoot.OpenSubKey("SystemFileAssociations");
+			if(root == null)
+				return;
 			var keys = root.GetSubKeyNames();
 			foreach(var key in keys)
 			{

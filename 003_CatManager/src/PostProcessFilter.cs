@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using GALRALIX;
-using GALRALIX.Scripting;
 using GALRALIX.X3E;
 using GALRALIX.IO;
 
@@ -66,6 +65,12 @@ namespace GALRALIX.X3E.CatManager
 		{
 			if(!enabled || operation != FileOperations.OperationType.extract)
 				return;
+			// the plugin is created and fed on the UI thread, not on the copy worker
+			if(m_fileOps.control.InvokeRequired)
+			{
+				m_fileOps.control.Invoke(new FileOperations.CopyFileHandler(OnFileCopyEnd), operation, source, destination);
+				return;
+			}
 
 			if(m_lastFile == null)
 				return;

@@ -10,7 +10,7 @@ namespace GALRALIX.X3E.CatManager
 
 		private static MultiIcon LoadIcon(string name)
 		{
-			return manager.LoadIcon(name, 16, 22);
+			return manager.LoadIcon(name, new int[] { 16, 22 });
 		}
 
 		public static MultiIcon AddToCatalog		{ get { return LoadIcon("catalog_add"); } }

@@ -1,10 +1,4 @@
 using System.Windows.Forms;
-using GALRALIX.Std.Net;
-using GALRALIX.X2Core.Texture;
-using GALRALIX.Serialization.Wrappers;
-using GALRALIX.Serialization;
-using GALRALIX.Scripting;
-using NetworkSettings = GALRALIX.X3E.NetworkSettings;
 
 namespace GALRALIX.X3E.CatManager.Settings
 {

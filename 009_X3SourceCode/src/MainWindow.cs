@@ -165,6 +165,7 @@ namespace GALRALIX.X3E.TFileEditor {
 					currentView.SaveFile(fileName, outFile);
 					outFile.SetLength(outFile.Position);
 					UpdateCaption(fileName);
+					m_editor.dirty = false;
 				} catch (Exception ex) {
 					MessageBox.Show(string.Format("Error saving file {0}:\n\n{1}", fileName, ex.Message));
 				}

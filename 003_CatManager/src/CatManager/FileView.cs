@@ -66,7 +66,7 @@ namespace GALRALIX.X3E.CatManager
         public void ShowDirectory(HfsDirectory dir)
         {
             directory = dir;
-            Clear();
+            try { Clear(); } catch (InvalidOperationException) { } // Mono: Items.Clear() throws in virtual mode
             int totalItems = directory.count + ((directory.parent == null) ? 0 : 1);
             Items.Clear();
             Items.SetCapacity(totalItems);
@@ -190,7 +190,7 @@ namespace GALRALIX.X3E.CatManager
 
         protected override void OnDrawItem(DrawListViewItemEventArgs e)
         {
-            if (m_inPaint)
+            if (m_inPaint || Type.GetType("Mono.Runtime") != null) // Mono draws items outside WM_PAINT
             {
                 e.DrawBackground();
                 Rectangle bounds = e.Bounds;
@@ -201,7 +201,7 @@ namespace GALRALIX.X3E.CatManager
                     Icon icon;
                     if (tag.isBackLink)
                     {
-                        icon = Resources.up;
+                        icon = Properties.Resources.up;
                     }
                     else
                     {
@@ -295,7 +295,7 @@ namespace GALRALIX.X3E.CatManager
         public void SelectNode(HfsNode node)
         {
             int index = directory.IndexOf(node);
-            if (directory.parent != null)
+            if (index >= 0 && directory.parent != null)
             {
                 index++;
             }
@@ -417,7 +417,7 @@ namespace GALRALIX.X3E.CatManager
         public void UpdateItem(HfsNode node)
         {
             int index = directory.IndexOf(node);
-            ListViewItem item = Items[index];
+            ListViewItem item = Items[HfsIndexToLvIndex(index)];
             if ((item == null) || !object.ReferenceEquals(((FileItem)item.Tag).node, node))
             {
                 Items.InsertAt(HfsIndexToLvIndex(index), CreateItem(node));

@@ -15,6 +15,7 @@ using GALRALIX.IO;
 
 using File = GALRALIX.X2Core.X2FD.File;
 using Path = System.IO.Path;
+using Exception = System.Exception;
 
 namespace GALRALIX.X3E.CatManager
 {
@@ -470,9 +471,10 @@ namespace GALRALIX.X3E.CatManager
 					{
 						if (!(node is HfsDirectory) || ((HfsDirectory)node).count == 0)
 						{
-							node.parent.Delete(node);
+							var parent = node.parent;
+							parent.Delete(node);
 							if (FileOperationCompleted != null)
-								FileOperationCompleted(node.parent, node, FileOperations.OperationType.delete);
+								FileOperationCompleted(parent, node, FileOperations.OperationType.delete);
 						}
 					}
 					catch (Exception ex)
@@ -569,7 +571,7 @@ namespace GALRALIX.X3E.CatManager
 				{
 					FileEntry entry = new FileEntry();
 					entry.fileName = fileName;
-					entry.relativeName = fileName.Substring(root.Length);
+					entry.relativeName = fileName.Substring(root.Length).Replace(Path.DirectorySeparatorChar, '\\');
 					list.Add(entry);
 				}
 			}
@@ -917,7 +919,7 @@ namespace GALRALIX.X3E.CatManager
 
 			private string GetDestinationPath(string relativeName)
 			{
-				string destName = Path.Combine(root, relativeName);
+				string destName = Path.Combine(root, relativeName.Replace('\\', Path.DirectorySeparatorChar));
 				string basePath = Path.GetFullPath(string.IsNullOrEmpty(root) ? "." : root);
 				if (!basePath.EndsWith(Path.DirectorySeparatorChar.ToString()))
 					basePath += Path.DirectorySeparatorChar;

@@ -103,7 +103,7 @@ namespace GALRALIX.X3E.StaticPlugins
 
 		void IX3EditorDocumentPlugin.SaveFile(string fileName, int filterIndex)
 		{
-			File.WriteAllText(fileName, m_text.Text, Encoding.Default);
+			File.WriteAllBytes(fileName, Encoding.Default.GetBytes(m_text.Text));
 			SetText(fileName, null);
 		}
 	}
@@ -115,6 +115,7 @@ namespace GALRALIX.X3E.StaticPlugins
 		private Button m_font;
 
 		public TextViewerSettings()
+			: base("Text viewer")
 		{
 			m_wordWrap = AddRow(null, new CheckBox { Text = "Wrap long lines" });
 			m_font = AddRow("Font:", new Button());
@@ -136,6 +137,7 @@ namespace GALRALIX.X3E.StaticPlugins
 
 		public override void OnCreated(IX3SettingsManager manager)
 		{
+			base.OnCreated(manager);
 			m_settings = manager.settings;
 		}
 

@@ -353,7 +353,7 @@ namespace GALRALIX.X3E.Forms {
                     ? (Font)node.TreeView.Font.Clone( )
                     : (Font)f.Clone( );
             }
-            if( f != null ) f.Dispose( );
+            if( f != null && f != node.TreeView.Font ) f.Dispose( );	// Mono gives the tree's own font for an unset NodeFont
 
             node.Text = name;
         }
@@ -407,6 +407,7 @@ namespace GALRALIX.X3E.Forms {
         }
 
         void IX3EditorPlugin.OnVisibilityChanged( bool visible ) {
+            if( visible && currentPage != null ) ResizePage( );	// Mono keeps a size set while the tab was hidden at 1x1
         }
 
         object IX3EditorPlugin.OnCommand( string senderID, string command, object[] args ) {

@@ -143,7 +143,7 @@ namespace GALRALIX.Drawing
             Size size = img.Size;
 
             int i = images.FindIndex(delegate(Image itr) { return itr.Size == size; });
-            if (i >= 0) images[i].Dispose();
+            if (i >= 0) { images[i].Dispose(); images.RemoveAt(i); }
 
             images.Add(img);
         }

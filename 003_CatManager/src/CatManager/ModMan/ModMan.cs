@@ -134,14 +134,15 @@ namespace GALRALIX.X3E.CatManager.ModMan
         {
             // Ask the user for the name of the mod to create
             NameDialog checker = new NameDialog();
-            checker.ShowDialog(this, "Enter new mod name", "Mod name", "", delegate(string name)
+            if (checker.ShowDialog(this, "Enter new mod name", "Mod name", "", delegate(string name)
                 {
                     if (String.IsNullOrEmpty(name))
                         throw new ApplicationException("You must enter a name.");
 
                     if (name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
                         throw new ApplicationException("Name contains invalid characters - it must be a valid file name.");
-                });
+                }) != DialogResult.OK)
+                return;
 
             string newExtractorBaseFileName = Path.Combine(m_catMan.editor.settings.modDirectory, checker.value);
             newExtractorBaseFileName = Path.ChangeExtension(newExtractorBaseFileName, ".cat");
@@ -219,7 +220,7 @@ namespace GALRALIX.X3E.CatManager.ModMan
 		private void OnCatalogCreated(string fileName)
 		{
 			// Ignore when a catalog is created that isn't a mod
-			if (String.IsNullOrEmpty(fileName))
+			if (String.IsNullOrEmpty(fileName) || m_catMan.editor.settings.modDirectory == null)
 				return;
 
 			if (! fileName.StartsWith(m_catMan.editor.settings.modDirectory, StringComparison.CurrentCultureIgnoreCase))

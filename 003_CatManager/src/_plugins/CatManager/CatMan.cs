@@ -11,7 +11,7 @@ using GALRALIX.Text;
 using GALRALIX.X2Core.HFS;
 using GALRALIX.X2Core.X2FD;
 using GALRALIX.X3E;
-using GALRALIX.X3E.Resources;
+using static GALRALIX.X3E.Resources;
 using GALRALIX.X3E.CatManager.Settings;
 using GALRALIX.X3E.CatManager.Properties;
 
@@ -20,6 +20,7 @@ using HfsDirectory = GALRALIX.X2Core.HFS.HfsDirectory;
 using HfsFile = GALRALIX.X2Core.HFS.HfsFile;
 
 using FileInfoPoCO = GALRALIX.X2Core.X2FD.FileInfo;
+using Exception = System.Exception;
 
 namespace GALRALIX.X3E.CatManager
 {
@@ -109,6 +110,7 @@ namespace GALRALIX.X3E.CatManager
             m_fileOps.icon          = m_editor.tabIcon;
 
             CreateOpenWithMenu(openWithToolStripMenuItem);
+            AssignIcons();
             editor.GameDataChanged += new Action(OnGameDataChanged);
         }
 
@@ -260,6 +262,7 @@ namespace GALRALIX.X3E.CatManager
                 case Keys.V:            PasteFromClipboard();   break;
                 case Keys.F:            ShowFind();             break;
                 case Keys.B:            break;
+                case Keys.Back:         currentDir = m_fs;      break;
                 case Keys.R:            Refresh();  break;
                 default:
                     break;
@@ -393,11 +396,22 @@ namespace GALRALIX.X3E.CatManager
             EnhancedDataObject data = CreateDataObject();
             Clipboard.Clear();
             Clipboard.SetDataObject(data);
+            s_copied = data;
+        }
+
+        // Mono's clipboard keeps none of the formats of these data objects: the files copied last are taken from
+        // here while the clipboard holds nothing else
+        static EnhancedDataObject s_copied;
+
+        private static IDataObject GetClipboardData()
+        {
+            IDataObject obj = Clipboard.GetDataObject();
+            return obj ?? s_copied;
         }
 
         public void PasteFromClipboard()
         {
-            IDataObject dataObject = Clipboard.GetDataObject();
+            IDataObject dataObject = GetClipboardData();
             PasteFromDataObject(dataObject);
         }
 
@@ -585,7 +599,7 @@ namespace GALRALIX.X3E.CatManager
             createDirectoryToolStripMenuItem.Enabled = !hasConstraintReadOnly;
             openToolStripMenuItem.Enabled    = hasSelectedNode;
             propertiesToolStripMenuItem.Enabled = hasSelectedNode;
-            pasteToolStripMenuItem.Enabled = DataObjectContainsFiles(Clipboard.GetDataObject());
+            pasteToolStripMenuItem.Enabled = DataObjectContainsFiles(GetClipboardData());
             copyToolStripMenuItem.Enabled = hasSelectedNode;
             openWithToolStripMenuItem.Enabled = fileView.selectedNode as HfsFile != null;
 
@@ -652,7 +666,7 @@ namespace GALRALIX.X3E.CatManager
                 return;
             }
 
-            if(FileOperations.OperationType.copy == operation)
+            if(FileOperations.OperationType.add == operation)
             {
                 fileView.UpdateItem(node);
             }
@@ -699,7 +713,7 @@ namespace GALRALIX.X3E.CatManager
             List<IX3ComponentInfo> components = new List<IX3ComponentInfo>();
             foreach(IX3ComponentInfo component in m_editor.components)
             {
-                if(0 != (component.features & X3ComponentFeatures.EditFiles))
+                if(0 != (component.features & PluginFeatures.open))
                 {
                     components.Add(component);
                 }
@@ -1297,7 +1311,7 @@ namespace GALRALIX.X3E.CatManager
         {
             if(null == m_threadMarshalledClipborad)
             {
-                m_threadMarshalledClipborad = new EnhancedDataObject(Clipboard.GetDataObject());
+                m_threadMarshalledClipborad = new EnhancedDataObject(GetClipboardData());
             }
             return m_threadMarshalledClipborad;
         }

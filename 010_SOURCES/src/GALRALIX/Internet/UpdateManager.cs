@@ -382,6 +382,7 @@ namespace GALRALIX.X3E.InternetUpdate
 
 		private void GetComponents()
 		{
+			if (availableComponents == null) LoadComponentsFromCache(); //what was on offer last time is not new
 			RequestComponents(true);
 			while (!componentsDownloadedEvent.WaitOne(0, false))
 			{

@@ -40,7 +40,7 @@ namespace GALRALIX.Drawing
             catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
             {
                 // no shell32 (Mono): the file's associated icon
-                return System.IO.File.Exists(fileName) ? Icon.ExtractAssociatedIcon(fileName) : null;
+                return System.IO.File.Exists(fileName) ? new Icon(Icon.ExtractAssociatedIcon(fileName), large ? 32 : 16, large ? 32 : 16) : null;
             }
 
             return (p != IntPtr.Zero) ? Icon.FromHandle(p) : null;

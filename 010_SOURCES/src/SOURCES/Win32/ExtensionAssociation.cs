@@ -54,7 +54,7 @@ namespace GALRALIX.Win32
             if (string.IsNullOrEmpty(backupValueName))
                 throw new ArgumentNullException("backupValueName");
 
-            string className = Path.GetFileName(classKey.Name);
+            string className = classKey.Name.Substring(classKey.Name.LastIndexOf('\\') + 1);
 
             using (RegistryKey reg = Registry.ClassesRoot.CreateSubKey(extension))
             {

@@ -23,7 +23,7 @@ namespace GALRALIX.X3E.InternetUpdate {
 
 		public bool isCompleted {
 			get {
-				return aborted || (asyncRequest != null && asyncRequest.IsCompleted);
+				return aborted || (asyncRequest != null && asyncRequest.IsCompleted && (response != null || exception != null)); // the request completes before DownloadCallback stores its result
 			}
 		}
 
@@ -118,7 +118,8 @@ namespace GALRALIX.X3E.InternetUpdate {
 			}
 
 			dl.dowloadStart = DateTime.Now;
-			dl.asyncRequest = req.BeginGetResponse(DownloadCallback, req);
+			dl.asyncRequest = req; // before it starts: a quick response finds its download in DownloadCallback
+			req.BeginGetResponse(DownloadCallback, req);
 		}
 
 		private void DownloadCallback(IAsyncResult result) {

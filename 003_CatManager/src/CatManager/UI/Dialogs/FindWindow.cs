@@ -15,7 +15,7 @@ namespace GALRALIX.X3E.CatManager
         public event FocusFileHandler FileFocused;
 
         private Hfs m_fs;
-        private Settings m_settings;
+        private GALRALIX.X3E.Settings m_settings;
 
         private System.ComponentModel.IContainer components;
         private TextBox nameEdit;
@@ -41,7 +41,7 @@ namespace GALRALIX.X3E.CatManager
             this.Icon = GALRALIX.Drawing.ImageExtractor.LoadIcon(System.Reflection.Assembly.GetExecutingAssembly().Location, 0, false);
         }
 
-        public FindWindow(Settings settings, Hfs fs, HfsDirectory initialDir)
+        public FindWindow(GALRALIX.X3E.Settings settings, Hfs fs, HfsDirectory initialDir)
             : this()
         {
             m_fs = fs;
@@ -97,9 +97,7 @@ namespace GALRALIX.X3E.CatManager
         }
         private void Find(string name, bool recursive)
         {
-            HfsDirectory searchDir = m_fs.FindFirst(this.dirEdit.Text) as HfsDirectory;
-            if (string.IsNullOrEmpty(this.dirEdit.Text))
-                searchDir = m_fs;
+            HfsDirectory searchDir = string.IsNullOrEmpty(this.dirEdit.Text) ? m_fs : m_fs.FindFirst(this.dirEdit.Text) as HfsDirectory;
 
             if (searchDir == null)
             {

@@ -16,7 +16,7 @@ namespace GALRALIX.X3E.TFileEditor
 		const int WARE_NAMES_FIRST_ID = 10;
 		const int RACE_COUNT = 19;
 
-		public string[] SIZE_NAMES;
+		public List<string> SIZE_NAMES; // a List: Mono's IList.IndexOf on a string[] throws on the null names of missing strings
 
 		public RaceList raceNames;
 		
@@ -25,7 +25,7 @@ namespace GALRALIX.X3E.TFileEditor
 		/// </summary>
 		public CommonValues(GALRALIX.X2Core.StringResources.Resources strings)
 		{
-			SIZE_NAMES = new string[] 
+			SIZE_NAMES = new List<string>
 			{
 				strings.GetString(1999,WARE_NAMES_FIRST_ID).text,	// Special
 				strings.GetString(1999,11).text,	// XS

@@ -20,6 +20,7 @@ namespace GALRALIX.X3E.Config.Pages
 		}
 
 		public CustomToolsSetings()
+			: base("Custom tools")
 		{
 			AddList();
 			AddButton("Add", delegate

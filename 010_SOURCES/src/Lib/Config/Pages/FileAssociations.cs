@@ -9,6 +9,7 @@ namespace GALRALIX.X3E.Config.Pages
 		private CheckedListBox m_files;
 
 		public FileAssociations()
+			: base("File associations")
 		{
 			m_files = AddRow(null, new CheckedListBox { IntegralHeight = false, CheckOnClick = true, FormattingEnabled = true });
 			m_files.Format += delegate(object sender, ListControlConvertEventArgs e)

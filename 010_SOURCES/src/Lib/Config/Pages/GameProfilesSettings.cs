@@ -29,6 +29,7 @@ namespace GALRALIX.X3E.Config.Pages
 		}
 
 		public GameProfilesSettings()
+			: base("Game profiles")
 		{
 			AddList();
 			AddButton("Add", delegate

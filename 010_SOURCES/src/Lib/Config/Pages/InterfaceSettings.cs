@@ -9,6 +9,7 @@ namespace GALRALIX.X3E.Config.Pages
 		private ComboBox m_renderMode;
 
 		public InterfaceSettings()
+			: base("Interface")
 		{
 			m_recent = AddRow("Recent files:", new NumericUpDown { Minimum = 0, Maximum = 20 });
 			m_profileInTitle = AddRow(null, new CheckBox { Text = "Display game profile in window title" });

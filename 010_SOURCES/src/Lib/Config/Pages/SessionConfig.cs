@@ -11,6 +11,7 @@ namespace GALRALIX.X3E.Config.Pages
 		private Button m_delete;
 
 		public SessionConfig()
+			: base("Sessions")
 		{
 			AddList();
 			m_startup = AddButton("Open at startup", delegate

@@ -14,12 +14,15 @@ namespace GALRALIX.X3E.Config.Pages
 		private FlowLayoutPanel m_buttons;
 		private object m_current;
 		private bool m_loading;
+		private string m_pageName;
 
 		protected ListBox m_list;
 
-		public SettingsPage()
+		public SettingsPage(string pageName)
 		{
-			m_table.Dock = DockStyle.Fill;
+			m_pageName = pageName;
+			m_table.Dock = DockStyle.Top;
+			m_table.AutoSize = true;
 			m_table.ColumnCount = 2;
 			m_table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
 			m_table.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
@@ -30,8 +33,10 @@ namespace GALRALIX.X3E.Config.Pages
 		{
 			int row = m_table.RowCount++;
 			m_table.RowStyles.Add(new RowStyle(control is ListBox ? SizeType.Percent : SizeType.AutoSize, 100));
+			if (control is ListBox)
+				m_table.Dock = DockStyle.Fill;
 			if (label != null)
-				m_table.Controls.Add(new Label { Text = label, AutoSize = true, Anchor = AnchorStyles.Left }, 0, row);
+				m_table.Controls.Add(new Label { Text = label, AutoSize = true, Anchor = control is ListBox ? AnchorStyles.Top | AnchorStyles.Left : AnchorStyles.Left }, 0, row);
 			control.Dock = DockStyle.Fill;
 			m_table.Controls.Add(control, label != null ? 1 : 0, row);
 			if (label == null)
@@ -56,7 +61,7 @@ namespace GALRALIX.X3E.Config.Pages
 						if (dlg.ShowDialog(this) == DialogResult.OK) box.Text = dlg.FileName;
 				}
 			};
-			Panel panel = new Panel { Height = box.Height };
+			Panel panel = new Panel { Height = browse.Height };
 			panel.Controls.Add(box);
 			panel.Controls.Add(browse);
 			AddRow(label, panel);
@@ -76,7 +81,8 @@ namespace GALRALIX.X3E.Config.Pages
 		/// <summary>Adds the list whose selected item the rows below it edit.</summary>
 		protected void AddList()
 		{
-			m_list = AddRow(null, new ListBox { IntegralHeight = false, FormattingEnabled = true });
+			// never 0 high: Mono's ListBox paints past its items when selected while it has no height
+			m_list = AddRow(null, new ListBox { IntegralHeight = false, FormattingEnabled = true, MinimumSize = new System.Drawing.Size(0, 60) });
 			m_list.Format += delegate(object sender, ListControlConvertEventArgs e) { e.Value = ItemText(e.ListItem); };
 			m_list.SelectedIndexChanged += delegate
 			{
@@ -96,6 +102,8 @@ namespace GALRALIX.X3E.Config.Pages
 			foreach (object item in items)
 				m_list.Items.Add(item);
 			m_list.SelectedItem = select;
+			if (m_list.SelectedIndex < 0 && m_list.Items.Count > 0)
+				m_list.SelectedIndex = 0;
 			if (m_list.SelectedItem == null)
 				LoadItem(null);
 		}
@@ -127,6 +135,7 @@ namespace GALRALIX.X3E.Config.Pages
 
 		public virtual void OnCreated(IX3SettingsManager manager)
 		{
+			manager.pageName = m_pageName;
 		}
 
 		public virtual void OnDisplayed()

@@ -40,7 +40,6 @@ namespace GALRALIX.X3E.InternetUpdate
 
 		void IX3SettingsPage.OnCreated(IX3SettingsManager manager)
 		{
-			manager.pageName = "Program update";
 		}
 
 		void IX3SettingsPage.OnDisplayed()

@@ -62,6 +62,7 @@ namespace GALRALIX.X3E.InternetUpdate
 			}
 			AcceptButton = (IButtonControl)m_buttons.Controls[results.Length - 1];
 			CancelButton = (IButtonControl)m_buttons.Controls[0];
+			ActiveControl = (Control)AcceptButton;
 			return ShowDialog(owner);
 		}
 	}

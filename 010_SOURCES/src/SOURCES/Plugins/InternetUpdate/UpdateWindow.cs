@@ -55,7 +55,7 @@ namespace GALRALIX.X3E.InternetUpdate
 			l.FullRowSelect = true;
 			l.Dock = DockStyle.Fill;
 			foreach (string c in columns)
-				l.Columns.Add(c, c == "Message" || c == "Description" ? 500 : 150);
+				l.Columns.Add(c, c == "Message" || c == "Description" ? 500 : (c == "File" ? 300 : 120));
 			return l;
 		}
 

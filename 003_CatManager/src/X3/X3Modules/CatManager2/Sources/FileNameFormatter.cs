@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using GALRALIX.Win32;
 using GALRALIX.X2Core.HFS;
-using GALRALIX.Win32.EnhancedDataObject;
 
 namespace GALRALIX.X3E.CatManager
 {

@@ -28,6 +28,12 @@ namespace GALRALIX.Win32
         /// </summary>
         public static void Run(Func<bool> callback)
         {
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                // no user32 message loop under Mono
+                while (callback()) { Application.DoEvents(); System.Threading.Thread.Sleep(10); }
+                return;
+            }
             Message msg = new Message();
             // While no quit message is received, dispatch the thread's messages
             while (GetMessage(ref msg, System.IntPtr.Zero, 0, 0) != 0)
