@@ -24,6 +24,12 @@ public class TestAssociationsDescriptor : IX3EditorPluginDescriptor
 	}
 }
 
+// these tests change the program's static state: run them apart from the test classes running in parallel
+[CollectionDefinition("Program", DisableParallelization = true)]
+public class ProgramCollection
+{
+}
+
 [Collection("Program")]
 public class ConfigTests
 {
@@ -155,6 +161,20 @@ public class ConfigTests
 		Tool tool = Program.settings.customTools.Single();
 		Assert.Equal(new object[] { "Notes", "/bin/echo", "-n hi", s_dir, ToolIconSource.external, "/bin/echo", 2, true },
 			new object[] { tool.name, tool.command, tool.parameters, tool.workingDirectory, tool.iconSource, tool.externalIconPath, tool.iconIndex, tool.showInToolbar });
+	}
+
+	[Fact]
+	public void OverwriteDialogAnswersWithTheButtonPressed()
+	{
+		var dialog = new OverwriteFileDialog();
+		var timer = new Timer { Interval = 100 };
+		timer.Tick += delegate
+		{
+			timer.Stop();
+			Find<FlowLayoutPanel>(dialog).Controls.Cast<Button>().Single(b => b.Text == "Yes to all").PerformClick();
+		};
+		timer.Start();
+		Assert.Equal(OverwriteFileDialog.Result.yesAll, dialog.ShowDialog(null, "ship.bob"));
 	}
 
 	[Fact]

@@ -17,8 +17,8 @@ using Xunit;
 [Collection("Program")]
 public class UpdateTests : IDisposable
 {
-	const string DIR = "x3e-update-test";
-	string m_serverDir = Path.Combine(Path.GetTempPath(), "x3e-update-" + Guid.NewGuid().ToString("N"));
+	static readonly string DIR = "x3e-update-" + Guid.NewGuid().ToString("N");
+	string m_serverDir = Path.Combine(Path.GetTempPath(), DIR);
 	string m_exeDir = Path.GetDirectoryName(Application.ExecutablePath);
 	UpdateServer m_server;
 	UpdateManager m_manager = new UpdateManager();
@@ -200,9 +200,9 @@ public class UpdateTests : IDisposable
 	[Fact]
 	public void PendingDeletesAreReadFromTheProgramFolder()
 	{
-		string cwd = Environment.CurrentDirectory, locked = Path.Combine(m_exeDir, "x3e-pending.tmp");
+		string cwd = Environment.CurrentDirectory, locked = Path.Combine(m_exeDir, DIR + ".tmp");
 		File.WriteAllText(locked, "");
-		File.WriteAllText(Path.Combine(m_exeDir, "_delete.files"), "x3e-pending.tmp\n");
+		File.WriteAllText(Path.Combine(m_exeDir, "_delete.files"), DIR + ".tmp\n");
 		Environment.CurrentDirectory = Path.GetTempPath();
 		try
 		{

@@ -9,6 +9,8 @@ using Exception = System.Exception;
 using FileInfo = GALRALIX.X2Core.X2FD.FileInfo;
 using Path = System.IO.Path;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("X3Editor2.Tests")]
+
 namespace GALRALIX.X3E.CatManager
 {
 	/// <summary>

@@ -542,8 +542,8 @@ namespace GALRALIX.X3E.CatManager
 							if ((item.descriptor.Attributes & System.IO.FileAttributes.Directory) <= 0)
 							{
 								FileEntry entry = FileEntry.FromDescriptor(item);
-								entry.relativeName =
 								entry.fileName = item.descriptor.FileName;
+								entry.relativeName = entry.fileName.Replace(Path.DirectorySeparatorChar, '\\');
 								ret.Add(entry);
 							}
 					}
@@ -887,7 +887,7 @@ namespace GALRALIX.X3E.CatManager
 
 				foreach (var item in rootItems)
 				{
-					string path = Path.GetDirectoryName(item.GetFullPath(true));
+					string path = Path.GetDirectoryName(item.GetFullPath(true).Replace('\\', Path.DirectorySeparatorChar));
 					GetFileList(path, item, ret);
 				}
 

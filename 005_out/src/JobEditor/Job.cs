@@ -23,7 +23,7 @@ namespace GALRALIX.X3E.JobEditor
         /// <summary>
         ///     Used if the name of the job is not valid.
         /// </summary>
-        public String identifier;
+        public string identifier;
 
         /// <summary>
         ///     Maximum number of jobs of this kind in the entire universe. (wave.max)
@@ -189,6 +189,8 @@ namespace GALRALIX.X3E.JobEditor
         public int apUnkVal4;
 
         public String overridenShipName = String.Empty;
+
+        public int uniqueShipName;
 
 
 

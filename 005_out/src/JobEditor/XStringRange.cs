@@ -1,8 +1,9 @@
 using System.Collections.Generic;
-using GALRALIX.X2Core.StringResources;
 
 namespace GALRALIX.X3E.JobEditor
 {
+    using GALRALIX.X2Core.StringResources;
+
     /// <summary>
     ///     Easy access to element subranges for making parsive code and more self documenting.
     /// </summary>

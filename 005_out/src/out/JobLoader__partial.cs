@@ -3,25 +3,7 @@ using System.IO;
 using System.Text;
 using GALRALIX.X2Core.Text;
 using GALRALIX.X2Core.X2FD;
-using GALRALIX.X2Core.X2CatFile;
-using GALRALIX.X2Core.RefDoc;
-using GALRALIX.X2Core.ModData;
-using GALRALIX.X2Core.Objects;
-using GALRALIX.X2Core.Objects.Racing;
-using GALRALIX.X2Core.Objects.LabelScript;
-using GALRALIX.X2Core.Objects.Plotting;
-using GALRALIX.X2Core.Objects.Drawing;
-using GALRALIX.X2Core.Objects.Drawing.Races;
-using GALRALIX.X2Core.Objects.Drawing.LabelScript;
-using GALRALIX.X2Core.Objects.Drawing.Question;
 using GALRALIX.X2Core.StringResources;
-using GALRALIX.X2Core.Plotting;
-using GALRALIX.X2Core.Plotting.SNF;
-using GALRALIX.X2Core.PublicTextDatabase;
-using GALRALIX.X2Core.StartableItemListing;
-using GALRALIX.X2Core.Settings;
-using GALRALIX.X2Core.WordFilter;
-using GALRALIX.X2Core.ModPackManagement;
 using System.Drawing;
 using System.Windows.Forms;
 using GALRALIX.X2Core;
@@ -31,7 +13,7 @@ namespace GALRALIX.X3E.JobEditor
 {
 	internal class JobLoader : TextLoader
 	{
-        private static readonly int[] SUPPORTED_VERSIONS = { 8, 9, 10, 14, 16 };
+        internal static readonly int[] SUPPORTED_VERSIONS = { 8, 9, 10, 14, 16 };
 
 		private IX3Editor m_editor;
 
@@ -88,7 +70,7 @@ namespace GALRALIX.X3E.JobEditor
             job.scriptFunction = LoadIdent("scriptFunction");
             job.scriptConfig = LoadIdent("scriptConfig");
             job.name = m_editor.stringResources.GetString(1000, LoadIntVal("description"));
-            LoadIntVal("uniqueShipName");
+            job.uniqueShipName = LoadIntVal("uniqueShipName");
             job.overridenShipName = m_editor.stringResources.GetString(17, LoadIntVal("overridenShipName"));
 
             if (LoadIntVal("NameFlags") != 0) job.nameFlags |= Job.NameFlags.race;

@@ -3,25 +3,7 @@ using System.IO;
 using System.Text;
 using GALRALIX.X2Core.Text;
 using GALRALIX.X2Core.X2FD;
-using GALRALIX.X2Core.X2CatFile;
-using GALRALIX.X2Core.RefDoc;
-using GALRALIX.X2Core.ModData;
-using GALRALIX.X2Core.Objects;
-using GALRALIX.X2Core.Objects.Racing;
-using GALRALIX.X2Core.Objects.LabelScript;
-using GALRALIX.X2Core.Objects.Plotting;
-using GALRALIX.X2Core.Objects.Drawing;
-using GALRALIX.X2Core.Objects.Drawing.Races;
-using GALRALIX.X2Core.Objects.Drawing.LabelScript;
-using GALRALIX.X2Core.Objects.Drawing.Question;
 using GALRALIX.X2Core.StringResources;
-using GALRALIX.X2Core.Plotting;
-using GALRALIX.X2Core.Plotting.SNF;
-using GALRALIX.X2Core.PublicTextDatabase;
-using GALRALIX.X2Core.StartableItemListing;
-using GALRALIX.X2Core.Settings;
-using GALRALIX.X2Core.WordFilter;
-using GALRALIX.X2Core.ModPackManagement;
 
 namespace GALRALIX.X3E.JobEditor
 {
@@ -59,7 +41,7 @@ namespace GALRALIX.X3E.JobEditor
 			this.Write(job.scriptFunction);
 			this.Write(job.scriptConfig);
 			this.Write(job.name.id);
-			this.Write(0);
+			this.Write(job.uniqueShipName);
             this.Write(job.overridenShipName.id);
 
             this.Write((job.nameFlags & Job.NameFlags.race)        > 0 ? 1 : 0);
@@ -129,7 +111,7 @@ namespace GALRALIX.X3E.JobEditor
             this.Write((job.shipVariant & Job.ShipVariant.extended) > 0 ? 1 : 0);
             this.Write((job.shipVariant & Job.ShipVariant.tanker2) > 0 ? 1 : 0);
             this.Write((job.shipVariant & Job.ShipVariant.superFreighter2) > 0 ? 1 : 0);
-            if (job.version > 9)
+            if (job.version >= 9)
             {
                 this.Write((job.shipVariant & Job.ShipVariant.M3plus) > 0 ? 1 : 0);
             }

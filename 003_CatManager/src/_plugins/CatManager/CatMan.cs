@@ -396,6 +396,7 @@ namespace GALRALIX.X3E.CatManager
             EnhancedDataObject data = CreateDataObject();
             Clipboard.Clear();
             Clipboard.SetDataObject(data);
+            data.SetData(RetrieveFileDescriptors); // Mono asked for the descriptors at once: they are made again on paste
             s_copied = data;
         }
 
@@ -1047,7 +1048,7 @@ namespace GALRALIX.X3E.CatManager
             if (node is HfsFile)
             {
                 HfsFile file = (HfsFile)node;
-                string fileName = System.IO.Path.GetFileName(file.physicalName);
+                string fileName = System.IO.Path.GetFileName(file.physicalName.Replace('\\', System.IO.Path.DirectorySeparatorChar));
                 d.FileName = string.IsNullOrEmpty(prefix) ? fileName : System.IO.Path.Combine(prefix, fileName);
                 FileInfoPoCO fi = file.GetFileInfo();
                 d.ModificationTime = fi.GetModificationTimeUtc();

@@ -20,7 +20,7 @@ namespace GALRALIX.X3E.JobEditor
 			registration.supportedFiles.Add(new SupportedFileType("Compressed Job file", new string[] { ".pck" }));
 			registration.supportedFiles.fileNameHints.Add("Jobs");
 
-			registration.pluginIcon = Resources.JobEditor;
+			registration.pluginIcon = Properties.Resources.JobEditor;
 
 			registration.RegisterAboutDialog(typeof(AboutDialog));
 

@@ -43,7 +43,7 @@ namespace GALRALIX.X3E.JobEditor
 
 				//	Jobs:
 
-				while (tok.type == BodTokenType.Separator)
+				while (tok.type == BodTokenType.semicolon)
 				{
 					stream.Advance();
 

@@ -12,6 +12,7 @@ using GALRALIX.UI;
 using GALRALIX.X3E.ObjectProperties;
 using GALRALIX.X3E.TObjects;
 using GALRALIX.X3E.UI;
+using String = System.String;
 
 namespace GALRALIX.X3E.JobEditor
 {
@@ -53,7 +54,7 @@ namespace GALRALIX.X3E.JobEditor
 			{ using( Stream s = m_editor.fileSystem.OpenFile( @"types\WareLists" ) ) {
 				m_wareLists = WareListLoader.Load( s );
 			} }
-			catch( FileNotFoundException ) {
+			catch( GALRALIX.X2Core.HFS.HfsFileNotFoundException ) {
 				m_wareLists = new List<WareList>();
 			}
 
@@ -62,7 +63,7 @@ namespace GALRALIX.X3E.JobEditor
 					m_jobWings = JobWingsLoader.Load( s );
 				}
 			}
-			catch( FileNotFoundException ) {
+			catch( GALRALIX.X2Core.HFS.HfsFileNotFoundException ) {
 				m_jobWings = new List<JobWing>();
 			}
 			

@@ -32,11 +32,12 @@ namespace GALRALIX.X3E.Config.Pages
 		protected T AddRow<T>(string label, T control) where T : Control
 		{
 			int row = m_table.RowCount++;
-			m_table.RowStyles.Add(new RowStyle(control is ListBox ? SizeType.Percent : SizeType.AutoSize, 100));
-			if (control is ListBox)
+			bool fill = control is ListBox;	// a list takes the free height of the page
+			m_table.RowStyles.Add(new RowStyle(fill ? SizeType.Percent : SizeType.AutoSize, 100));
+			if (fill)
 				m_table.Dock = DockStyle.Fill;
 			if (label != null)
-				m_table.Controls.Add(new Label { Text = label, AutoSize = true, Anchor = control is ListBox ? AnchorStyles.Top | AnchorStyles.Left : AnchorStyles.Left }, 0, row);
+				m_table.Controls.Add(new Label { Text = label, AutoSize = true, Anchor = fill ? AnchorStyles.Top | AnchorStyles.Left : AnchorStyles.Left }, 0, row);
 			control.Dock = DockStyle.Fill;
 			m_table.Controls.Add(control, label != null ? 1 : 0, row);
 			if (label == null)
