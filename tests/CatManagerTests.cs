@@ -23,6 +23,12 @@ public class CatManagerTests
 {
 	static CatManagerTests()
 	{
+		// the plugin is CatManager.plugin, which the runtime does not probe for
+		AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
+		{
+			string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, new System.Reflection.AssemblyName(e.Name).Name + ".plugin");
+			return System.IO.File.Exists(path) ? System.Reflection.Assembly.LoadFrom(path) : null;
+		};
 		// no game profile: the default compression of the game version
 		if (Program.settings.gameProfiles == null)
 			Program.settings.gameProfiles = new GameProfiles(Program.settings);
@@ -98,17 +104,7 @@ public class CatManagerTests
 		timer.Dispose();
 	}
 
-	static void Wait(FileOperations ops, Action<Form> answer = null)
-	{
-		WhileOpen(answer ?? (f => { }), () => ops.Busy || Application.OpenForms.OfType<ProgressDialog>().Any());
-	}
 
-	static FileOperations.AddFilesPreset AddPreset(FileOperations.OverwritePolicy policy)
-	{
-		var preset = new GALRALIX.X3E.CatManager.Settings.Settings(NewEditor()).LoadAddFilesPreset();
-		preset.overwritePolicy = policy;
-		return preset;
-	}
 
 	static string[] Entries(string cat)
 	{
@@ -116,19 +112,36 @@ public class CatManagerTests
 			return c.Find("*").Select(e => e.fileName).ToArray();
 	}
 
-	static CatMan OpenInPlugin(string cat)
+
+	// helpers with the plugin's types (test discovery reads only public types)
+	static class Cm
 	{
-		IX3EditorPlugin plugin = ((IX3EditorPluginDescriptor)new CatManagerDescriptor()).CreatePlugin();
-		plugin.OnInstanceCreated(NewEditor(), CreateReason.openFile);
-		((IX3EditorDocumentPlugin)plugin).OpenFile(cat);
-		return Find<CatMan>((Control)plugin);
+		internal static CatMan OpenInPlugin(string cat)
+		{
+			IX3EditorPlugin plugin = ((IX3EditorPluginDescriptor)new CatManagerDescriptor()).CreatePlugin();
+			plugin.OnInstanceCreated(NewEditor(), CreateReason.openFile);
+			((IX3EditorDocumentPlugin)plugin).OpenFile(cat);
+			return Find<CatMan>((Control)plugin);
+		}
+
+		internal static FileOperations.AddFilesPreset AddPreset(FileOperations.OverwritePolicy policy)
+		{
+			var preset = new GALRALIX.X3E.CatManager.Settings.Settings(NewEditor()).LoadAddFilesPreset();
+			preset.overwritePolicy = policy;
+			return preset;
+		}
+
+		internal static void Wait(FileOperations ops, Action<Form> answer = null)
+		{
+			WhileOpen(answer ?? (f => { }), () => ops.Busy || Application.OpenForms.OfType<ProgressDialog>().Any());
+		}
 	}
 
 	[Fact]
 	public void CatalogOpensInThePluginAndShowsItsRoot()
 	{
 		string cat = WriteCatalog(X2FDTests.TempDir());
-		CatMan catMan = OpenInPlugin(cat);
+		CatMan catMan = Cm.OpenInPlugin(cat);
 		FileView view = Find<FileView>(catMan);
 
 		Assert.Equal(cat, catMan.fileSystem.name);
@@ -146,7 +159,7 @@ public class CatManagerTests
 		string outDir = Path.Combine(dir, "out");
 		var ops = new FileOperations();
 		ops.BeginExtractFiles(outDir, fs, fs.ToArray(), preset);
-		Wait(ops);
+		Cm.Wait(ops);
 
 		// pck -> txt by the extension rules, the BOB1 body -> bob by its content
 		Assert.Equal("22;ships", System.IO.File.ReadAllText(Path.Combine(outDir, "types", "TShips.txt")));
@@ -163,7 +176,7 @@ public class CatManagerTests
 		var ops = new FileOperations();
 		ops.BeginExtractFiles(Path.Combine(dir, "out"), fs, fs.ToArray(), preset);
 		string error = null;
-		Wait(ops, f => { if (f.Owner is ProgressDialog) { error = f.Text; f.DialogResult = DialogResult.Abort; } });
+		Cm.Wait(ops, f => { if (f.Owner is ProgressDialog) { error = f.Text; f.DialogResult = DialogResult.Abort; } });
 
 		Assert.Equal("Error", error);
 		Assert.False(System.IO.File.Exists(Path.Combine(dir, "escape.txt")));
@@ -183,8 +196,8 @@ public class CatManagerTests
 		var ops = new FileOperations();
 		HfsDirectory newDir = ops.CreateDirectory((HfsDirectory)fs.FindPath("types"), "new");
 		Assert.Throws<HfsObjectAlreadyExistsException>(() => ops.CreateDirectory((HfsDirectory)fs.FindPath("types"), "new"));
-		ops.CopyFilesToCatalog(files.Select(f => new UniversalFileDescriptor(f)), newDir, AddPreset(FileOperations.OverwritePolicy.ask));
-		Wait(ops);
+		ops.CopyFilesToCatalog(files.Select(f => new UniversalFileDescriptor(f)), newDir, Cm.AddPreset(FileOperations.OverwritePolicy.ask));
+		Cm.Wait(ops);
 
 		// the whitelist (*.txt, *.bod, ...) is compressed and renamed (bod -> pbd, * -> pck); .bob is stored plain
 		Hfs fresh = HfsBuilder.CreateFromCatalog(cat);
@@ -206,20 +219,20 @@ public class CatManagerTests
 		var ops = new FileOperations();
 
 		Hfs fs = HfsBuilder.CreateFromCatalog(cat);
-		ops.CopyFilesToCatalog(new[] { new UniversalFileDescriptor(a) }, fs, AddPreset(FileOperations.OverwritePolicy.skip));
-		Wait(ops);
+		ops.CopyFilesToCatalog(new[] { new UniversalFileDescriptor(a) }, fs, Cm.AddPreset(FileOperations.OverwritePolicy.skip));
+		Cm.Wait(ops);
 		Assert.Equal("old", Text(cat + "::a.bob"));
 
-		ops.CopyFilesToCatalog(new[] { new UniversalFileDescriptor(a) }, fs, AddPreset(FileOperations.OverwritePolicy.overwrite));
-		Wait(ops);
+		ops.CopyFilesToCatalog(new[] { new UniversalFileDescriptor(a) }, fs, Cm.AddPreset(FileOperations.OverwritePolicy.overwrite));
+		Cm.Wait(ops);
 		Assert.Equal("new", Text(cat + "::a.bob"));
 
 		// ask: "skip" for the first, "yes" for the second
 		System.IO.File.WriteAllText(a, "newer");
 		System.IO.File.WriteAllText(b, "newer");
 		var answers = new Queue<string>(new[] { "Skip", "Yes" });
-		ops.BeginCopyFilesToCatalog(new[] { a, b }.Select(f => new UniversalFileDescriptor(f)), HfsBuilder.CreateFromCatalog(cat), AddPreset(FileOperations.OverwritePolicy.ask));
-		Wait(ops, f =>
+		ops.BeginCopyFilesToCatalog(new[] { a, b }.Select(f => new UniversalFileDescriptor(f)), HfsBuilder.CreateFromCatalog(cat), Cm.AddPreset(FileOperations.OverwritePolicy.ask));
+		Cm.Wait(ops, f =>
 		{
 			if (f is OverwriteFileDialog)
 			{
@@ -239,7 +252,7 @@ public class CatManagerTests
 		Hfs fs = HfsBuilder.CreateFromCatalog(cat);
 		var ops = new FileOperations();
 		ops.BeginDelete(fs, new List<FileView.FileItem> { new FileView.FileItem(fs.FindPath("a")), new FileView.FileItem(fs.FindPath("c.txt")) });
-		Wait(ops);
+		Cm.Wait(ops);
 
 		Assert.Equal(new[] { "b" }, fs.Select(n => n.name));
 		Assert.Equal(new[] { @"b\two.txt" }, Entries(cat));
@@ -275,9 +288,9 @@ public class CatManagerTests
 	public void CopyAndPasteBetweenTwoCatalogsMovesTheStoredBytes()
 	{
 		string dir = X2FDTests.TempDir();
-		CatMan source = OpenInPlugin(WriteCatalog(dir));
+		CatMan source = Cm.OpenInPlugin(WriteCatalog(dir));
 		string target = X2FDTests.WriteCatalog(dir, "02");
-		CatMan destination = OpenInPlugin(target);
+		CatMan destination = Cm.OpenInPlugin(target);
 
 		Find<FileView>(source).ShowDirectory((HfsDirectory)source.fileSystem.FindPath("types"));
 		source.SelectFiles();

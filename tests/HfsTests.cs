@@ -115,18 +115,13 @@ public class HfsTests
 			@"t\490001.xml", "<language id=\"49\"><page id=\"17\"><t id=\"1\">german</t></page></language>");
 		WriteLoose(game, @"t\440002.xml", "<language id=\"44\"><page id=\"17\"><t id=\"2\">second</t></page></language>");
 		if (Program.settings.gameProfiles == null)
-		{
-			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", System.IO.Path.Combine(game, "config"));
-			Environment.SetEnvironmentVariable("XDG_DATA_HOME", System.IO.Path.Combine(game, "data"));
-			Program.settings.Open();
-		}
-		GameProfile profile = Program.settings.gameProfiles.loadedProfile;
-		GameProfile saved = profile.Clone();
+			Program.settings.gameProfiles = new GameProfiles(Program.settings);
+		GameProfile saved = Program.settings.gameProfiles.loadedProfile;
+		MergedHfs savedVfs = Program.fileSystem;
 		try
 		{
-			profile.path = game;
-			profile.version = new GameVersion(GameVersion.MajorVersion.X2, GameVersion.MinorVersion.normal);
-			profile.langCode = 44;
+			Program.settings.gameProfiles.loadedProfile = new GameProfile("X2") { path = game, langCode = 44,
+				version = new GameVersion(GameVersion.MajorVersion.X2, GameVersion.MinorVersion.normal) };
 			Program.LoadGameData();
 
 			Assert.Equal("first", Program.stringResources.GetString(17, 1).text);
@@ -134,9 +129,8 @@ public class HfsTests
 		}
 		finally
 		{
-			profile.path = saved.path;
-			profile.version = saved.version;
-			profile.langCode = saved.langCode;
+			Program.settings.gameProfiles.loadedProfile = saved;
+			Program.fileSystem = savedVfs;
 		}
 	}
 }

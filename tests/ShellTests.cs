@@ -60,6 +60,7 @@ public class ShellTestDocument : UserControl, IX3EditorDocumentPlugin
 	public void SaveFile(string fileName, int filterIndex) { editor.dirty = false; }
 }
 
+[Collection("Program")]
 public class ShellTests
 {
 	static readonly string s_dir = Path.Combine(Path.GetTempPath(), "x3e-shell-" + Guid.NewGuid().ToString("N"));

@@ -23,7 +23,7 @@ namespace GALRALIX.X3E
 		private ToolStrip m_toolbar = new ToolStrip();
 		private StatusStrip m_statusbar = new StatusStrip();
 		private MyTabControlWithTabSwitching m_tabs = new MyTabControlWithTabSwitching();
-		private ToolStripMenuItem m_recentMenu, m_toolsMenu;
+		private ToolStripMenuItem m_recentMenu, m_toolsMenu, m_save, m_saveAs, m_close;
 		private List<PrivatePluginInstance> m_instances = new List<PrivatePluginInstance>();
 		private List<RecentFile> m_recent = Program.settings.LoadRecent();
 		private int m_toolbarItems;
@@ -44,17 +44,13 @@ namespace GALRALIX.X3E
 			ToolStripMenuItem menu = AddItem(m_menu.Items, "&File", null, Keys.None, null);
 			AddItem(menu.DropDownItems, "&Open...", Resources.Open, Keys.Control | Keys.O, delegate { ShowOpenDialog(null); });
 			AddItem(menu.DropDownItems, "Open from &game files...", null, Keys.None, delegate { ShowOpenDialog(VFS_ROOT); });
-			ToolStripMenuItem save = AddItem(menu.DropDownItems, "&Save", Resources.Save, Keys.Control | Keys.S, delegate { Save(m_active); });
-			ToolStripMenuItem saveAs = AddItem(menu.DropDownItems, "Save &as...", null, Keys.None, delegate { SaveAs(m_active); });
-			ToolStripMenuItem close = AddItem(menu.DropDownItems, "&Close", null, Keys.Control | Keys.F4, delegate { Close(m_active); });
+			m_save = AddItem(menu.DropDownItems, "&Save", Resources.Save, Keys.Control | Keys.S, delegate { Save(m_active); });
+			m_saveAs = AddItem(menu.DropDownItems, "Save &as...", null, Keys.None, delegate { SaveAs(m_active); });
+			m_close = AddItem(menu.DropDownItems, "&Close", null, Keys.Control | Keys.F4, delegate { Close(m_active); });
 			menu.DropDownItems.Add(new ToolStripSeparator());
 			m_recentMenu = AddItem(menu.DropDownItems, "&Recent files", null, Keys.None, null);
 			menu.DropDownItems.Add(new ToolStripSeparator());
 			AddItem(menu.DropDownItems, "E&xit", null, Keys.None, delegate { Close(); });
-			menu.DropDownOpening += delegate {
-				save.Enabled = saveAs.Enabled = m_active != null && m_active.control is IX3EditorDocumentPlugin;
-				close.Enabled = m_active != null;
-			};
 			AddItem(m_menu.Items, "&Edit", null, Keys.None, null);
 			AddItem(m_menu.Items, "&View", null, Keys.None, null);
 			menu = AddItem(m_menu.Items, "&Plugins", null, Keys.None, null);
@@ -79,7 +75,8 @@ namespace GALRALIX.X3E
 
 		private ToolStripMenuItem AddItem(ToolStripItemCollection items, string text, MultiIcon icon, Keys keys, EventHandler click)
 		{
-			ToolStripMenuItem item = new ToolStripMenuItem(text, icon != null ? icon.ToImage(new Size(16, 16)) : null, click, keys);
+			ToolStripMenuItem item = new ToolStripMenuItem(text, icon != null ? icon.ToImage(new Size(16, 16)) : null, click);
+			item.ShortcutKeys = keys; //Mono's constructor drops the keys
 			items.Add(item);
 			return item;
 		}
@@ -404,6 +401,8 @@ namespace GALRALIX.X3E
 					ToolStripManager.Merge(sources[i], targets[i]);
 				}
 			}
+			m_save.Enabled = m_saveAs.Enabled = pluginInstance != null && pluginInstance.control is IX3EditorDocumentPlugin;
+			m_close.Enabled = pluginInstance != null;
 			foreach (ToolStripItem item in m_menu.Items)
 				item.Visible = !(item is ToolStripMenuItem) || ((ToolStripMenuItem)item).DropDownItems.Count > 0;
 			m_statusbar.Visible = m_statusbar.Items.Count > 0;
