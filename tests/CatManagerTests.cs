@@ -26,8 +26,8 @@ public class CatManagerTests
 		// the plugin is CatManager.plugin, which the runtime does not probe for
 		AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
 		{
-			string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, new System.Reflection.AssemblyName(e.Name).Name + ".plugin");
-			return System.IO.File.Exists(path) ? System.Reflection.Assembly.LoadFrom(path) : null;
+			string path = Path.Combine(Path.GetDirectoryName(new Uri(typeof(CatManagerTests).Assembly.CodeBase).LocalPath), new System.Reflection.AssemblyName(e.Name).Name + ".plugin");
+			return System.IO.File.Exists(path) ? System.Reflection.Assembly.Load(System.IO.File.ReadAllBytes(path)) : null;
 		};
 		// no game profile: the default compression of the game version
 		if (Program.settings.gameProfiles == null)

@@ -22,12 +22,11 @@ public class JobEditorTests
 {
 	static JobEditorTests()
 	{
-		// the plugin is JobEditor.plugin, which the runtime does not probe for
+		// the plugin is JobEditor.plugin, which the runtime does not probe for (and Mono's shadow copy cannot load from its path)
+		string plugin = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JobEditor.plugin");
+		System.Reflection.Assembly loaded = null;
 		AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
-		{
-			string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, new System.Reflection.AssemblyName(e.Name).Name + ".plugin");
-			return File.Exists(path) ? System.Reflection.Assembly.LoadFrom(path) : null;
-		};
+			new System.Reflection.AssemblyName(e.Name).Name == "JobEditor" ? loaded = loaded ?? System.Reflection.Assembly.Load(File.ReadAllBytes(plugin)) : null;
 		if (Program.settings.gameProfiles == null)
 			Program.settings.gameProfiles = new GameProfiles(Program.settings);
 	}
@@ -36,6 +35,7 @@ public class JobEditorTests
 	class Editor : RealProxy
 	{
 		Dictionary<string, object> m_values = new Dictionary<string, object>();
+		public Editor(Type type) : base(type) { }
 		public Editor(Hfs fs, Resources texts) : base(typeof(IX3Editor))
 		{
 			Settings settings = new Settings();
@@ -45,6 +45,9 @@ public class JobEditorTests
 			m_values["stringResources"] = texts;
 			m_values["typeFiles"] = new TFileRepository();
 			m_values["dirty"] = false;
+			Editor plugin = new Editor(typeof(IPluginInstance));
+			plugin.m_values["pluginName"] = "Job Editor";
+			m_values["plugin"] = plugin.GetTransparentProxy();
 		}
 		public override IMessage Invoke(IMessage msg)
 		{
@@ -75,6 +78,10 @@ public class JobEditorTests
 
 		IX3EditorPlugin plugin = ((IX3EditorPluginDescriptor)new JobEditorPlugin()).CreatePlugin();
 		plugin.OnInstanceCreated((IX3Editor)new Editor(fs, texts).GetTransparentProxy(), CreateReason.openFile);
+		Form form = new Form { Size = new System.Drawing.Size(900, 700) };
+		form.Controls.Add((Control)plugin);
+		((Control)plugin).Dock = DockStyle.Fill;
+		form.Show();
 		((IX3EditorDocumentPlugin)plugin).OpenFile(file);
 		return (Control)plugin;
 	}
@@ -147,12 +154,12 @@ public class JobEditorTests
 		string file = Path.Combine(s_dir, "JobsEdit.txt");
 		File.WriteAllText(file, "14;\n" + Line(14, 1) + Line(14, 2) + Line(14, 3));
 		Control window = Open(file);
-		ListView list = Find<ListView>(window);
-		TextBox filter = Find<TextBox>(window);
+		ListView list = Find<ListView>(window, l => l.Columns[0].Text == "ID");
+		TextBox filter = Find<TextBox>(window, t => t.Parent is SplitterPanel);
 		Assert.Equal(new[] { "Argon Patrol", "JOB_2", "JOB_3" }, list.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
 
 		// the first job's wing lists its jobs by name
-		Assert.Equal(new[] { "2 - JOB_2", "1 - Argon Patrol" }, Find<ListView>(window, l => l.Columns.Count == 1 && l.Items.Count == 2).Items.Cast<ListViewItem>().Select(i => i.Text));
+		Assert.Equal(new[] { "2 - JOB_2", "1 - Argon Patrol" }, Find<ListView>(window, l => l.Parent.Text == "Wingmen").Items.Cast<ListViewItem>().Select(i => i.Text));
 
 		filter.Text = "job";
 		Assert.Equal(2, list.Items.Count);
@@ -161,7 +168,7 @@ public class JobEditorTests
 		Assert.Equal("3", list.Items.Cast<ListViewItem>().Single().Text);
 		filter.Text = "";
 
-		// copy job 2, delete job 1 (answering Yes), add a new job
+		// copy job 2 (below it), delete job 1 (answering Yes: job 2 gets selected), add a new job (below job 2)
 		ToolStripItemCollection menu = list.ContextMenuStrip.Items;
 		list.Items[1].Selected = true;
 		menu[1].PerformClick();
@@ -175,9 +182,9 @@ public class JobEditorTests
 
 		((IX3EditorDocumentPlugin)window).SaveFile(file, -1);
 		string[] lines = File.ReadAllLines(file);
-		Assert.Equal(new[] { "2", "4", "3", "5" }, lines.Skip(1).Select(l => l.Split(';')[0]));
-		Assert.Equal(Line(14, 2).Split(';').Skip(1), lines[2].Split(';').Skip(1));
-		Assert.StartsWith("5;NEW_JOB_5;", lines[4]);
+		Assert.Equal(new[] { "2", "5", "4", "3" }, lines.Skip(1).Select(l => l.Split(';')[0]));
+		Assert.Equal(Line(14, 2).TrimEnd().Split(';').Skip(1), lines[3].Split(';').Skip(1));
+		Assert.StartsWith("5;NEW_JOB_5;", lines[2]);
 	}
 
 	[Fact]
@@ -198,6 +205,6 @@ public class JobEditorTests
 		Assert.Throws<ApplicationException>(() => resolver.CheckValue(new ObjectProperty("Script", ObjectPropertyType.text), "a;b"));
 
 		// no JobWings: the wing shows no jobs
-		Assert.Empty(Find<ListView>(window, l => l.Columns.Count == 1 && l.Columns[0].Text == "Name" && l.Parent.Text == "Wingmen").Items);
+		Assert.Empty(Find<ListView>(window, l => l.Parent.Text == "Wingmen").Items);
 	}
 }

@@ -143,7 +143,10 @@ namespace GALRALIX.X3E.ThreeDeeViewer.Graphics
 		public Scene.Node LoadModel (object objectID)
 		{
 			Model model = m_repository.models.GetModel(objectID.ToString());
-			return NodeFromModel(model);
+			Scene.Node node = NodeFromModel(model);
+			if (node != null)
+				node.resourceName = objectID.ToString();
+			return node;
 		}
 
 		/// <summary>

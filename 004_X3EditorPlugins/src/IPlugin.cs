@@ -1,6 +1,5 @@
 using System;
 using GALRALIX.X2Core.X2FD;
-using GALRALIX.X3Editor;
 
 namespace GALRALIX.X3E.EffectEditor
 {

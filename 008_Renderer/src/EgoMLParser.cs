@@ -178,7 +178,7 @@ namespace GALRALIX.X3E.TextResourceEditor
 			{
 				// convert \r\n to [br]
 				Tag tag = TryReadTag(text, ref i);
-				if (tag.isEmpty && text[i] == '\r' || text[i] == '\n')
+				if (tag.isEmpty && (text[i] == '\r' || text[i] == '\n'))
 				{
 					if (text[i] == '\r' && i < text.Length - 1 && text[i + 1] == '\n')
 						i++;  // let the following '\n' be ignored
@@ -204,6 +204,8 @@ namespace GALRALIX.X3E.TextResourceEditor
 						{
 							ciCur = ColorInfo.Empty;
 							ciStack = ciCur;
+							i--;
+							continue;
 						}
 						else
 						{

@@ -12,6 +12,8 @@ using GALRALIX.X2Core.StringResources;
 
 using File = GALRALIX.X2Core.X2FD.File;
 using String = GALRALIX.X2Core.StringResources.String;
+using Exception = System.Exception;
+using Path = System.IO.Path;
 
 namespace GALRALIX.X3E.TextResourceEditor
 {
@@ -128,7 +130,7 @@ namespace GALRALIX.X3E.TextResourceEditor
 
 		private void FindPage(Regex regex, bool forward)
 		{
-			int startIndex = pageView.SelectedItems.Count > 0 ? pageView.SelectedItems[0].Index : 0;
+			int startIndex = pageView.SelectedItems.Count > 0 ? pageView.SelectedItems[0].Index : (forward ? -1 : pageView.Items.Count);
 			int increment = forward ? 1 : -1;
 			int foundIndex = -1;
 			startIndex += increment;
@@ -161,7 +163,7 @@ namespace GALRALIX.X3E.TextResourceEditor
 
 		private bool FindStringInCurrentPage(Regex regex, bool forward)
 		{
-			int startIndex = stringView.SelectedItems.Count > 0 ? stringView.SelectedItems.First.Index : 0;
+			int startIndex = stringView.SelectedItems.Count > 0 ? stringView.SelectedItems.First.Index : (forward ? -1 : stringView.Items.Count);
 			int increment = forward ? 1 : -1;
 			int foundIndex = -1;
 			startIndex += increment;
@@ -930,7 +932,7 @@ namespace GALRALIX.X3E.TextResourceEditor
 			if (filterIndex == -1)
 				compression = File.GetCompression(fileName);
 			if (compression == FileType.X2FD_None)
-				compression = filterIndex == 1 ? m_editor.settings.compressionType : FileType.X2FD_NoHeader;
+				compression = filterIndex == 3 ? m_editor.settings.compressionType : FileType.X2FD_NoHeader; // host filter: 1 all supported, 2 .xml, 3 .pck, 4 all files
 			using (File dst = File.OpenConvert(fileName, CreateDisposition.CreateAlways, compression))
 			{
 				this.dataSource.SaveToFile(dst);
@@ -1187,7 +1189,7 @@ namespace GALRALIX.X3E.TextResourceEditor
 			if (index < pageView.Items.Count - 1)
 				newItem = pageView.Items[index + 1];
 			else
-				newItem = pageView.Items.Count > 0 ? pageView.Items[pageView.Items.Count - 1] : null;
+				newItem = index > 0 ? pageView.Items[index - 1] : null;
 			if (newItem != null)
 			{
 				pageView.SelectedItems.Clear();

@@ -9,7 +9,7 @@ namespace GALRALIX.X3E.TextResourceEditor
 		{
 			registration.pluginID = "TextResourceEditor";
 			registration.pluginDescription = "Can edit text resource files (XML).";
-			registration.pluginIcon = Resources.Icon;
+			registration.pluginIcon = Properties.Resources.Icon;
 			registration.features = PluginFeatures.Load
 				| PluginFeatures.Save
 				| PluginFeatures.SaveAs;

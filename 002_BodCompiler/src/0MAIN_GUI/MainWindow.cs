@@ -351,7 +351,10 @@ namespace GALRALIX.X3E.BodCompiler
         {
             List<ConvertedFile> list = new List<ConvertedFile>(fileNames.Length);
             foreach (string f in fileNames)
-                list.Add(new ConvertedFile(new UniversalFileDescriptor(f)));
+                if (Directory.Exists(f)) // dropped folders add their files, as RecursiveAddFiles does
+                    list.AddRange(FileListFromNames(Directory.GetFileSystemEntries(f)));
+                else
+                    list.Add(new ConvertedFile(new UniversalFileDescriptor(f)));
             return list;
         }
 

@@ -302,7 +302,7 @@ namespace GALRALIX.X3E.CatManager
             SelectedIndices.Clear();
             if (index >= 0)
             {
-                ListViewItem item = Items[index];
+                ListViewItem item = base.Items[index]; // the list view's own lookup gives the item its current index (Mono)
                 item.Focused = true;
                 item.Selected = true;
             }
@@ -310,11 +310,11 @@ namespace GALRALIX.X3E.CatManager
 
         public ListViewItem Find(HfsNode node)
         {
-            foreach (ListViewItem item in Items)
+            for (int i = 0; i < Items.Count; i++)
             {
-                if (object.ReferenceEquals(((FileItem)item.Tag).node, node))
+                if (object.ReferenceEquals(((FileItem)Items[i].Tag).node, node))
                 {
-                    return item;
+                    return base.Items[i];
                 }
             }
             return null;

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-using GALRALIX.X3E.Utility;
-using GALRALIX.X3E.Serialization;
+using GALRALIX.X3E.TObjects;
 using GALRALIX;
 using GALRALIX.X3E.ObjectProperties;
 
@@ -128,6 +127,69 @@ namespace GALRALIX.X3E.EffectEditor
 		protected virtual void PropertyChanged(ObjectValue val)
 		{
 			m_container.editor.dirty = true;
+		}
+
+		protected string fileComment
+		{
+			get
+			{
+				return string.Format("// Created with {0} ({1})\r\n// Plugin {2} ({3})",
+					m_container.editor.editor.pluginName, m_container.editor.editor.pluginVersion,
+					m_container.editor.plugin.pluginName, m_container.editor.plugin.pluginVersion);
+			}
+		}
+
+		// A Name/Value list; double click or Enter edits the property.
+		protected ListView CreatePropertyList()
+		{
+			ListView view = new ListView();
+			view.View = View.Details;
+			view.FullRowSelect = true;
+			view.HideSelection = false;
+			view.MultiSelect = false;
+			view.Dock = DockStyle.Fill;
+			view.Columns.Add("Name", 150);
+			view.Columns.Add("Value", 200);
+			view.ItemActivate += delegate { EditProperty((ObjectValue)view.SelectedItems[0].Tag); };
+			return view;
+		}
+
+		protected Dummy.FlagLayoutPanel CreateFlagPanel(Control parent, string title)
+		{
+			GroupBox box = new GroupBox();
+			box.Text = title;
+			box.Dock = DockStyle.Bottom;
+			box.Height = 100;
+			Panel scroll = new Panel();
+			scroll.Dock = DockStyle.Fill;
+			scroll.AutoScroll = true;
+			Dummy.FlagLayoutPanel flags = new Dummy.FlagLayoutPanel();
+			flags.AutoSize = true;
+			scroll.Controls.Add(flags);
+			box.Controls.Add(scroll);
+			parent.Controls.Add(box);
+			return flags;
+		}
+
+		// One check box per flag name; a click sets or clears the flag.
+		protected void ShowFlags(Control panel, IEnumerable<string> names, Predicate<string> isSet, Action<string, bool> setFlag)
+		{
+			panel.SuspendLayout();
+			panel.Controls.Clear();
+			foreach (string name in names)
+			{
+				CheckBox box = new CheckBox();
+				box.Text = name;
+				box.AutoSize = true;
+				box.Checked = isSet(name);
+				box.CheckedChanged += delegate
+				{
+					setFlag(name, box.Checked);
+					m_container.editor.dirty = true;
+				};
+				panel.Controls.Add(box);
+			}
+			panel.ResumeLayout();
 		}
 		
 		protected Vector3 ParseVector(string val)

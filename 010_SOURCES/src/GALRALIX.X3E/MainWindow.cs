@@ -42,6 +42,11 @@ namespace GALRALIX.X3E
 			MainMenuStrip = m_menu;
 
 			ToolStripMenuItem menu = AddItem(m_menu.Items, "&File", null, Keys.None, null);
+			ToolStripMenuItem newMenu = AddItem(menu.DropDownItems, "&New", null, Keys.None, null);
+			foreach (RegisteredPlugin plugin in Program.registeredPlugins)
+				if ((plugin.features & PluginFeatures.save) != 0)
+					AddItem(newMenu.DropDownItems, plugin.pluginName, null, Keys.None, delegate { CreateInstance(plugin.pluginID, CreateReason.NewFileTemplate); });
+			newMenu.Visible = newMenu.DropDownItems.Count > 0;
 			AddItem(menu.DropDownItems, "&Open...", Resources.Open, Keys.Control | Keys.O, delegate { ShowOpenDialog(null); });
 			AddItem(menu.DropDownItems, "Open from &game files...", null, Keys.None, delegate { ShowOpenDialog(VFS_ROOT); });
 			m_save = AddItem(menu.DropDownItems, "&Save", Resources.Save, Keys.Control | Keys.S, delegate { Save(m_active); });

@@ -6,7 +6,7 @@ using System.IO;
 
 namespace GALRALIX.X3E.EffectEditor
 {
-    class DummyWriter : TextWriter
+    class DummyWriter : GALRALIX.X2Core.Text.TextWriter
     {
         public string initialText;
 

@@ -5,7 +5,7 @@ using System.IO;
 
 namespace GALRALIX.X3E.EffectEditor
 {
-    class EffectWriter : TextWriter
+    class EffectWriter : GALRALIX.X2Core.Text.TextWriter
     {
         public string initialText;
 

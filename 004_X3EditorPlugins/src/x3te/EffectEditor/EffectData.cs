@@ -3,7 +3,7 @@ using System.Text;
 using System.IO;
 using System.Collections.Generic;
 
-using GALRALIX.X3E.Lib;
+using X2FD = GALRALIX.X2Core.X2FD;
 using GALRALIX.X2Core;
 using GALRALIX.X2Core.Text;
 
@@ -123,6 +123,7 @@ namespace GALRALIX.X3E.EffectEditor
 			actualSize = 67108864,
 			debris = 134217728,
 			shieldDamage = 268435456,
+			SEF_OFFSETISFLOAT = 1073741824, // not a file flag: the offset is written as floats
 		}
 
 		[Flags]
@@ -250,6 +251,12 @@ namespace GALRALIX.X3E.EffectEditor
 		public override object CloneObject()
 		{
 			SubstituteDummy clone = (SubstituteDummy)MemberwiseClone();
+			clone.states = states.ConvertAll(s =>
+			{
+				State state = new State { id = s.id, bodyID = s.bodyID };
+				state.AddRange(s.ConvertAll(p => new Part { bodyID = p.bodyID, flags = p.flags }));
+				return state;
+			});
 
 			return (clone);
 		}
@@ -407,7 +414,7 @@ namespace GALRALIX.X3E.EffectEditor
 			else
 				simEffect = LoadSimpleEffect();
 
-			simEffect.flags = simFlags;
+			simEffect.flags |= simFlags;
 			simEffect.threeDeeFlags = threeDeeFlags;
 
 			return (simEffect);
@@ -443,6 +450,8 @@ namespace GALRALIX.X3E.EffectEditor
 			eff.offset.x = LoadFloatVal("offset x");
 			eff.offset.y = LoadFloatVal("offset y");
 			eff.offset.z = LoadFloatVal("offset z");
+			if (eff.offset.x % 1 != 0 || eff.offset.y % 1 != 0 || eff.offset.z % 1 != 0)
+				eff.flags |= Effect.SubEffectFlags.SEF_OFFSETISFLOAT;
 			eff.lensFlareID = LoadIntVal("lensFlareID");
 			eff.attenuation = LoadIntVal("attenuation");
 			eff.halfSpeed = LoadFloatVal("halfSpeed");

@@ -57,10 +57,5 @@ namespace GALRALIX.X2Core.StringResources
 		{
 			return (object)s == null ? null : s.text;
 		}
-
-		public override string ToString()
-		{
-			return text;
-		}
 	}
 }

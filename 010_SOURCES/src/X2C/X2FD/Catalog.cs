@@ -29,16 +29,6 @@ namespace GALRALIX.X2Core.X2FD
 		string m_datPath;
 		List<Entry> m_entries = new List<Entry>();
 
-		internal string datPath
-		{
-			get { return m_datPath; }
-		}
-
-		internal string catPath
-		{
-			get { return m_catPath; }
-		}
-
 		/// <summary>
 		/// Opens a catalog; with a disposition other than openExisting a missing catalog is created empty.
 		/// </summary>

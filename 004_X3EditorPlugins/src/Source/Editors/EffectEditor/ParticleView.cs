@@ -8,7 +8,7 @@ using GALRALIX.UI;
 using GALRALIX.X2Core;
 using GALRALIX.X2Core.X2FD;
 using GALRALIX.X3E;
-using GALRALIX.X3E.Editor;
+using Exception = System.Exception;
 using GALRALIX.X3E.ObjectProperties;
 
 namespace GALRALIX.X3E.EffectEditor {

@@ -44,6 +44,9 @@ namespace GALRALIX.X3E.EffectEditor
 
             while (!eof)
             {
+                SkipComments();
+                if (eof)
+                    break;
                 list.AddRange(LoadBlock());
             }
 

@@ -90,6 +90,8 @@ namespace GALRALIX.X3E.EffectEditor
                 SkipComments();
                 g.comment = ReturnValidComment();
             }
+            if (g.comment != null && g.comment.StartsWith("idx "))
+                g.comment = null; // the index ParticleWriter notes after the flags
 
             for (int i = 0; i < numEmitters; i++)
             {
@@ -145,16 +147,16 @@ namespace GALRALIX.X3E.EffectEditor
             e.sizeMin = LoadIntVal("sizeMin");
             e.sizeMax = LoadIntVal("sizeMax");
 
+            ClearComment(); // what was read so far belongs to this generator
             while (!tok.isEmpty)
             {
                 SkipComments();
                 if (eof)
                     break;
 
-                if (tok.type == BodTokenType.Integer)
-                    stream.Advance();
+                stream.Advance();
 
-                if (tok.type == BodTokenType.Ident)
+                if (stream.previous.type == BodTokenType.Ident && tok.type == BodTokenType.value)
                 {
                     ParticleEmitter.Property prop = new ParticleEmitter.Property();
                     prop.name = stream.previous.text;

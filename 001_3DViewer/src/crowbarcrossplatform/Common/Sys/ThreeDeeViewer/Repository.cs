@@ -209,6 +209,7 @@ namespace GALRALIX.X3E.ThreeDeeViewer
 				else if (type == MimeType.binaryScene) {
 					SceneBinaryLoader loader = new SceneBinaryLoader(m_x3.fileSystem);
 					result = loader.Load(new Stream(file), m_device);
+					result.fileName = file.fileName;
 				}
 				else {
 					throw new ApplicationException(
