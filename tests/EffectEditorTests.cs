@@ -154,6 +154,9 @@ public class EffectEditorTests
 	{
 		IX3EditorDocumentPlugin plugin = (IX3EditorDocumentPlugin)((IX3EditorPluginDescriptor)new EffectDescriptor()).CreatePlugin();
 		plugin.OnInstanceCreated((IX3Editor)editor.GetTransparentProxy(), CreateReason.openFile);
+		Form form = new Form();
+		form.Controls.Add((Control)plugin);
+		form.Show();
 		plugin.OpenFile(file);
 		return plugin;
 	}
@@ -193,7 +196,7 @@ public class EffectEditorTests
 			ListView again = List(Open(editor, file));
 			Assert.Equal(count + 2, again.Items.Count);
 			if (file == particles)
-				Assert.Equal("5", again.Items[4].Text);	// numbered
+				Assert.Equal("4", again.Items[3].Text);	// numbered
 			if (file == dummies)
 				Assert.Equal(new[] { "SDTYPE_ANIMATED", "SDTYPE_DOOR" }, new[] { again.Groups[0].Header, again.Groups[1].Header });
 		}

@@ -83,16 +83,13 @@ public class ThreeDeeViewerTests
 		return w;
 	}
 
+	// an editor without game files or settings
 	class Editor : RealProxy
 	{
-		public string tabName;
 		public Editor() : base(typeof(IX3Editor)) { }
 		public override IMessage Invoke(IMessage msg)
 		{
-			IMethodCallMessage call = (IMethodCallMessage)msg;
-			if (call.MethodName == "set_tabName")
-				tabName = (string)call.Args[0];
-			return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
+			return new ReturnMessage(null, null, 0, null, (IMethodCallMessage)msg);
 		}
 	}
 

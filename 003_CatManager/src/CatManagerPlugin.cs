@@ -45,7 +45,7 @@ namespace GALRALIX.X3E.CatManager
 		Settings.Settings m_settings;
 		CatMan m_catMan = new CatMan { Dock = DockStyle.Fill };
 		ModMan.ModMan m_modMan = new ModMan.ModMan { Dock = DockStyle.Fill };
-		SplitContainer m_split = new SplitContainer { Dock = DockStyle.Fill, FixedPanel = FixedPanel.Panel1 };
+		SplitContainer m_split = new SplitContainer { Size = new Size(800, 600), SplitterDistance = 180, Dock = DockStyle.Fill, FixedPanel = FixedPanel.Panel1 };
 		ToolStrip m_toolbar = new ToolStrip();
 		StatusStrip m_statusbar = new StatusStrip();
 		ToolStripStatusLabel m_status = new ToolStripStatusLabel { Spring = true, TextAlign = ContentAlignment.MiddleLeft };

@@ -1,5 +1,7 @@
 using GALRALIX.X3E.TextResourceEditor.Properties;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("X3Editor2.Tests")]
+
 namespace GALRALIX.X3E.TextResourceEditor
 {
 	/// <summary>Text Resource Editor plug-in descriptor.</summary>

@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 namespace SlimDX.Direct3D9
 {
 	public enum FillMode { Point = 1, Wireframe = 2, WireFrame = 2, Solid = 3 }
-	public enum TransformState { View = 2, Projection = 3, World = 256 }
+	public enum TransformState { Projection = 3, World = 256 }
 	public enum RenderState { FillMode = 8, Lighting = 137, Ambient = 139 }
 	public enum LightType { Point = 1, Directional = 3 }
 	public enum PrimitiveType { LineList = 2 }
@@ -21,7 +21,7 @@ namespace SlimDX.Direct3D9
 
 	public enum Format
 	{
-		Unknown = 0, R8G8B8 = 20, A8R8G8B8 = 21, X8R8G8B8 = 22, R5G6B5 = 23, X1R5G5B5 = 24, A1R5G5B5 = 25,
+		R8G8B8 = 20, A8R8G8B8 = 21, X8R8G8B8 = 22, R5G6B5 = 23, X1R5G5B5 = 24, A1R5G5B5 = 25,
 		A4R4G4B4 = 26, R3G3B2 = 27, A8R3G3B2 = 29, X4R4G4B4 = 30, A2B10G10R10 = 31, A8B8G8R8 = 32,
 		A2R10G10B10 = 35, A16B16G16R16 = 36, D16Lockable = 70, D32 = 71, D15S1 = 73, D24S8 = 75, D24X8 = 77,
 		D24X4S4 = 79, D16 = 80, D32SingleLockable = 82, D24SingleS8 = 83,
@@ -70,7 +70,6 @@ namespace SlimDX.Direct3D9
 	public class PresentParameters
 	{
 		public int BackBufferWidth, BackBufferHeight;
-		public bool Windowed = true;
 	}
 
 	public class Device : IDisposable

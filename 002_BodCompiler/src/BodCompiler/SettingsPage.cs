@@ -22,6 +22,7 @@ namespace GALRALIX.X3E.BodCompiler
 		void IX3SettingsPage.OnCreated(IX3SettingsManager manager)
 		{
 			m_manager = manager;
+			manager.pageName = manager.plugin.pluginName;
 			m_settings.LoadThreadInfo(manager.settings.currentUserRoot);
 			m_count.Value = Math.Max(m_count.Minimum, Math.Min(m_count.Maximum, m_settings.maxThreadCount));
 			m_limit.Checked = m_settings.limitThreads;

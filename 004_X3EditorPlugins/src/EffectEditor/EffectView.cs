@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Drawing;
 using System.Windows.Forms;
 
 using GALRALIX.X2Core.X2FD;
@@ -26,7 +27,9 @@ namespace GALRALIX.X3E.EffectEditor
 		public EffectView()
 		{
 			SplitContainer split = new SplitContainer();
+			split.Size = new Size(800, 400);
 			split.Dock = DockStyle.Fill;
+			split.FixedPanel = FixedPanel.Panel1;
 			split.SplitterDistance = 120;
 			m_elements.View = View.Details;
 			m_elements.FullRowSelect = true;

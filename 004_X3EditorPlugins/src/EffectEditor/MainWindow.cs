@@ -56,6 +56,7 @@ namespace GALRALIX.X3E.EffectEditor
 			};
 			objectView.KeyDown += objectView_KeyDown;
 
+			m_splitter.Size = new Size(800, 500);
 			m_splitter.Dock = DockStyle.Fill;
 			m_splitter.FixedPanel = FixedPanel.Panel1;
 			m_splitter.SplitterDistance = 200;

@@ -107,7 +107,7 @@ namespace GALRALIX.X3E.TDebugger
 						}
 						catch(Exception e)
 						{
-							throw new FormatException(string.Format("Error converting value '{0}' to {1}:\n\n{2}", s, val.valueType, e.Message), e);
+							throw TextLoaderException.Make(stream.previous, "Error converting value '{0}' to {1}:\n\n{2}", s, val.valueType, e.Message);
 						}
 
 						// Add to collection

@@ -9,7 +9,7 @@ namespace GALRALIX.X3E.TDebugger
 {
 	internal class TemplateParser : IDisposable
 	{
-		const Tokenizer.ParseFlags MY_PARSE_FLAGS = Tokenizer.ParseFlags.Default;
+		const Tokenizer.ParseFlags MY_PARSE_FLAGS = Tokenizer.ParseFlags.Default | Tokenizer.ParseFlags.equal | Tokenizer.ParseFlags.Strings;
 		Tokenizer stream;
 
 		struct Assignment

@@ -6,6 +6,7 @@ namespace GALRALIX.X3E.TDebugger {
             registration.features = PluginFeatures.Window | PluginFeatures.File;
 
             registration.pluginID = "TDebugger";
+            registration.pluginName = "TDebugger";
 
 			registration.pluginDescription = "Can display structure of any file (sort of...) using arbitrary structure definition.";
 

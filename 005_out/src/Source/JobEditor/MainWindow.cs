@@ -54,6 +54,8 @@ namespace GALRALIX.X3E.JobEditor {
 			}
 
 			mainSplitter.Dock = DockStyle.Fill;
+			mainSplitter.FixedPanel = FixedPanel.Panel1;
+			mainSplitter.Size = new Size(900, 600);
 			mainSplitter.Panel1.Controls.AddRange(new Control[] { jobView, filterPanel, filterText });
 			mainSplitter.SplitterDistance = 220;
 			Controls.Add(mainSplitter);

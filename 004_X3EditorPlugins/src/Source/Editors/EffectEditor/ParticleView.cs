@@ -54,6 +54,8 @@ namespace GALRALIX.X3E.EffectEditor {
 
 		public ParticleView() {
 			this.InitializeComponent();
+			if (Type.GetType("Mono.Runtime") != null) // Mono draws no text when the padding leaves less than a line
+				this.descLink.Padding = this.descIDLink.Padding = Padding.Empty;
 
 			this.emitterView.traits    = new EmitterTraits();
 
@@ -430,6 +432,8 @@ namespace GALRALIX.X3E.EffectEditor {
 			item.Selected = true;
 			item.Focused = true;
 			item.EnsureVisible();
+
+			m_container.editor.dirty = true;
 		}
 
 		private void RemoveEmitter() {

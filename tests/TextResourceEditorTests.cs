@@ -1,0 +1,300 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Windows.Forms;
+using GALRALIX.Data;
+using GALRALIX.UI;
+using GALRALIX.X2Core.StringResources;
+using GALRALIX.X3E;
+using GALRALIX.X3E.TextResourceEditor;
+using GALRALIX.X3E.TextResourceEditor.Renderer;
+using Xunit;
+using File = System.IO.File;
+using Path = System.IO.Path;
+using X2File = GALRALIX.X2Core.X2FD.File;
+using FileType = GALRALIX.X2Core.X2FD.FileType;
+using Resources = GALRALIX.X2Core.StringResources.Resources;
+
+public class TextResourceEditorTests
+{
+	static TextResourceEditorTests()
+	{
+		// the plugin is TextResourceEditor.plugin, which the runtime does not probe for
+		string plugin = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TextResourceEditor.plugin");
+		Assembly loaded = null;
+		AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
+			new AssemblyName(e.Name).Name == "TextResourceEditor" ? loaded = loaded ?? Assembly.Load(File.ReadAllBytes(plugin)) : null;
+		if (Program.settings.gameProfiles == null)
+			Program.settings.gameProfiles = new GameProfiles(Program.settings);
+	}
+
+	// the host as the plugin sees it: in-memory settings, the given game texts, a clipboard
+	class Editor : RealProxy, IX3Clipboard
+	{
+		Dictionary<string, object> m_values = new Dictionary<string, object>();
+		object m_clip;
+		public Editor(Type type) : base(type) { }
+		public Editor(Resources texts) : base(typeof(IX3Editor))
+		{
+			Settings settings = new Settings();
+			settings.Init(new XmlSettings().root);
+			m_values["settings"] = settings;
+			m_values["stringResources"] = texts;
+			m_values["clipboard"] = this;
+			Editor plugin = new Editor(typeof(IPluginInstance));
+			plugin.m_values["pluginName"] = "Text Resource Editor";
+			plugin.m_values["pluginID"] = "TextResourceEditor";
+			m_values["plugin"] = plugin.GetTransparentProxy();
+		}
+		public object this[string name] { get { object v; m_values.TryGetValue(name, out v); return v; } }
+		public void SetObject(object o) { m_clip = o; }
+		public object GetObject() { return m_clip; }
+		public override IMessage Invoke(IMessage msg)
+		{
+			IMethodCallMessage call = (IMethodCallMessage)msg;
+			object ret = null;
+			string name = call.MethodName.Substring(4);
+			if (call.MethodName.StartsWith("set_"))
+				m_values[name] = call.Args[0];
+			else if (call.MethodName.StartsWith("get_"))
+				m_values.TryGetValue(name, out ret);
+			return new ReturnMessage(ret, null, 0, call.LogicalCallContext, call);
+		}
+	}
+
+	static string s_dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "x3e-tre-" + Guid.NewGuid().ToString("N"))).FullName;
+
+	const string XML = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<language id=\"44\">\n<page id=\"17\" title=\"Ships\" descr=\"names\" voice=\"no\">\n"
+		+ "<t id=\"1\">Argon {17,2}</t><t id=\"2\">Buster</t><t id=\"3\">[b]Nova[/b]\nline two \\(c\\)</t></page>\n"
+		+ "<page id=\"1000\" voice=\"yes\"><t id=\"501\">Patrol</t></page></language>";
+
+	static T Get<T>(object o, string field)
+	{
+		return (T)o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+	}
+
+	static object Call(object o, string method, params object[] args)
+	{
+		return o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(o, args);
+	}
+
+	static Editor s_editor;
+
+	static IX3EditorDocumentPlugin Create(CreateReason reason, Resources texts = null)
+	{
+		IX3EditorPlugin plugin = ((IX3EditorPluginDescriptor)new TextResourceEditorDescriptor()).CreatePlugin();
+		s_editor = new Editor(texts ?? new Resources());
+		plugin.OnInstanceCreated((IX3Editor)s_editor.GetTransparentProxy(), reason);
+		Form form = new Form { Size = new Size(900, 700) };
+		form.Controls.Add((Control)plugin);
+		((Control)plugin).Dock = DockStyle.Fill;
+		form.Show();
+		return (IX3EditorDocumentPlugin)plugin;
+	}
+
+	static IX3EditorDocumentPlugin Open(string file)
+	{
+		IX3EditorDocumentPlugin plugin = Create(CreateReason.openFile);
+		plugin.OpenFile(file);
+		return plugin;
+	}
+
+	static string Write(string name, string content)
+	{
+		string file = Path.Combine(s_dir, name);
+		File.WriteAllText(file, content);
+		return file;
+	}
+
+	// answers the next modal EditDialog: fills it and presses OK
+	static DialogResult Answer(Func<DialogResult> show, Action<Form> fill)
+	{
+		Timer timer = new Timer { Interval = 20 };
+		timer.Tick += delegate
+		{
+			Form dlg = Application.OpenForms.OfType<EditDialog>().FirstOrDefault();
+			if (dlg == null)
+				return;
+			timer.Stop();
+			fill(dlg);
+			((Button)dlg.AcceptButton).PerformClick();
+		};
+		timer.Start();
+		return show();
+	}
+
+	static string Pages(PageContainer c)
+	{
+		return string.Join("|", c.Select(p => p.id + ":" + p.name + ":" + p.description + ":" + p.voice + "=" + string.Join(",", p.Select(s => s.id + "/" + s.rawText))));
+	}
+
+	[Fact]
+	public void OpenFileListsPagesAndStringsAndPreviewsTheText()
+	{
+		Control window = (Control)Open(Write("0001-L044.xml", XML));
+		Assert.Equal(2, Get<ListView>(window, "pageView").Items.Count);
+		OwnerDrawListView strings = Get<OwnerDrawListView>(window, "stringView");
+		Assert.Equal(new[] { "Argon Buster", "Buster", "Nova\nline two (c)" }, strings.Items.Cast<OwnerDrawListView.Item>().Select(i => i.SubItems[1].Text));
+		Assert.Equal("Argon Buster", Get<Control>(window, "stringPreview").Text);
+		Assert.Equal("0001-L044.xml", s_editor["tabName"]);
+	}
+
+	[Fact]
+	public void SaveAsPlainOrCompressedAsTheHostFilterIndexSaysAndReopens()
+	{
+		string src = Write("round.xml", XML);
+		IX3EditorDocumentPlugin window = Open(src);
+		string original = Pages(Get<GALRALIX.X2Core.StringResources.File>(window, "m_file"));
+		string plain = Path.Combine(s_dir, "saved.xml"), pck = Path.Combine(s_dir, "saved.pck");
+		window.SaveFile(plain, 2);	// host: 1 all supported, 2 .xml, 3 .pck
+		window.SaveFile(pck, 3);
+		Assert.Equal(FileType.plain, X2File.GetCompression(plain));
+		Assert.NotEqual(FileType.plain, X2File.GetCompression(pck));
+		window.SaveFile(pck, -1);	// Save keeps the compression
+		Assert.NotEqual(FileType.plain, X2File.GetCompression(pck));
+		Assert.Equal(original, Pages(Get<GALRALIX.X2Core.StringResources.File>(Open(plain), "m_file")));
+		Assert.Equal(original, Pages(Get<GALRALIX.X2Core.StringResources.File>(Open(pck), "m_file")));
+	}
+
+	[Fact]
+	public void StringsInMemoryShowTheGameTexts()
+	{
+		Resources texts = new Resources();
+		texts.Load(new[] { Write("0001-L044-mem.xml", XML) });
+		Control window = (Control)Create(CreateReason.NewFileTemplate, texts);
+		Assert.Equal("Strings in memory", s_editor["tabName"]);
+		Assert.Equal(2, Get<ListView>(window, "pageView").Items.Count);
+	}
+
+	[Fact]
+	public void PageAndStringEditorsCreateAndChange()
+	{
+		GALRALIX.X2Core.StringResources.File file = GALRALIX.X2Core.StringResources.File.Open(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(XML)));
+		PageEditor pe = new PageEditor();
+		Assert.Equal(DialogResult.OK, Answer(() => pe.ShowDialog(null, file, null), f => Get<TextBox>(f, "nameEdit").Text = "New"));
+		Assert.Equal("1001:New::False=", Pages(file).Split('|')[2]);	// the next free id
+		Page page = file.Find(17);
+		pe = new PageEditor();
+		Answer(() => pe.ShowDialog(null, file, page), f => { Get<NumericUpDown>(f, "idEdit").Value = 18; Get<CheckBox>(f, "voiceCheck").Checked = true; });
+		Assert.Equal(18, page.id);
+		Assert.True(page.voice);
+		StringEditor se = new StringEditor();
+		Answer(() => se.ShowDialog(null, page, null), f => Get<TextBox>(f, "textEdit").Text = "a\r\nb");
+		Assert.Equal("4/a\nb", Pages(file).Split('|')[0].Split(',')[3]);
+		se = new StringEditor();
+		Answer(() => se.ShowDialog(null, page, page[1]), f => Get<TextBox>(f, "textEdit").Text = "Mercury");
+		Assert.Equal("Mercury", page[1].rawText);
+	}
+
+	[Fact]
+	public void NewFileDialogCreatesAnEmptyFileOfTheLanguage()
+	{
+		string name = Path.Combine(s_dir, "0001-L049.pck");
+		NewFileDialog dlg = new NewFileDialog((IX3Editor)new Editor(new Resources()).GetTransparentProxy());
+		Answer(() => dlg.ShowDialog(), f => { Get<TextBox>(f, "nameEdit").Text = name; Get<NumericUpDown>(f, "languageEdit").Value = 49; });
+		Assert.Equal(name, dlg.fileName);
+		Assert.NotEqual(FileType.plain, X2File.GetCompression(name));
+		using (X2File f = X2File.Open(name))
+		{
+			GALRALIX.X2Core.StringResources.File file = GALRALIX.X2Core.StringResources.File.Open(f);
+			Assert.Equal(49, file.langID);
+			Assert.Equal(0, file.Count);
+		}
+	}
+
+	[Fact]
+	public void FindStartsAtTheFirstItemAndSearchesOtherPages()
+	{
+		Control window = (Control)Open(Write("find.xml", XML));
+		OwnerDrawListView strings = Get<OwnerDrawListView>(window, "stringView");
+		strings.SelectedItems.Clear();
+		Get<TextBox>(window, "searchEdit").Text = "argon";
+		Get<RadioButton>(window, "rbMatchName").Checked = true;
+		Call(window, "FindNext");
+		Assert.Equal(0, strings.SelectedItems.First.Index);
+		Get<TextBox>(window, "searchEdit").Text = "^Pat+ro";
+		Get<CheckBox>(window, "chkUseRegex").Checked = true;
+		Get<RadioButton>(window, "rbSearchAll").Checked = true;
+		Call(window, "FindNext");
+		Assert.Equal(1000, ((Page)Get<ListView>(window, "pageView").SelectedItems[0].Tag).id);
+	}
+
+	[Fact]
+	public void DeletingTheLastPageSelectsThePreviousOne()
+	{
+		Control window = (Control)Open(Write("delete.xml", XML));
+		ListView pages = Get<ListView>(window, "pageView");
+		Page last = (Page)pages.Items[1].Tag;
+		pages.Items[1].Selected = true;
+		Call(window, "SelectNextPage", last);
+		Assert.Equal(17, ((Page)pages.SelectedItems[0].Tag).id);
+	}
+
+	[Fact]
+	public void CopyAndPasteAPageWithItsStrings()
+	{
+		Control window = (Control)Open(Write("copy.xml", XML));
+		Get<ListView>(window, "pageView").Focus();
+		Call(window, "CopyToClipboard");
+		PageContainer file = Get<GALRALIX.X2Core.StringResources.File>(window, "m_file");
+		file.DeletePage(file.Find(17));
+		Timer timer = new Timer { Interval = 50 };	// answers Yes: paste the strings too
+		timer.Tick += delegate { timer.Stop(); SendKeys.Send("{ENTER}"); };
+		timer.Start();
+		Call(window, "PastePage", s_editor.GetObject());
+		Assert.Equal("Argon Buster", file.Find(17)[0].text);
+	}
+
+	[Fact]
+	public void EgoMLParsesIntoElementsAndStyles()
+	{
+		Document doc = EgoMLParser.Parse("[center][b]Hi[/b][/center]\r\n\\033Rred\\033X[i]it[/i][text cols=2]a[/text]");
+		Assert.Equal(new[] { "center", "br", "span", "i", "text" }, doc.children.Select(e => e.elementName));
+		Element b = doc.children[0].children[0];
+		Assert.Equal("Hi", ((TextElement)b.children[0]).text);
+		Assert.Equal("red", ((TextElement)doc.children[2].children[0]).text);
+		Assert.Equal("2", doc.children[4].attributes["cols"].value);
+		Apply(doc);
+		Assert.Equal(FontWeight.bold, b.computedStyle.Find(StylePropertyNamePart.font, StylePropertyNamePart.weight).value);
+		Assert.Equal(TextAlign.center, b.computedStyle.textAlign);	// inherited
+		Assert.Equal(Color.Red, doc.children[2].children[0].computedStyle.Find(StylePropertyNamePart.color).value);
+	}
+
+	static void Apply(object o)	// no plugin type in a signature: xunit reads them before the plugin can be resolved
+	{
+		Element e = (Element)o;
+		Styler.ComputeStyle(e);
+		using (Bitmap bmp = new Bitmap(1, 1))
+		using (Graphics gr = Graphics.FromImage(bmp))
+			e.computedStyle.Init(gr);
+		foreach (Element child in e.children)
+			Apply(child);
+	}
+
+	[Fact]
+	public void TextWrapsIntoLinesOfTheAvailableWidth()
+	{
+		Document doc = EgoMLParser.Parse("aaa bbb ccc");
+		Apply(doc);
+		TextElement text = (TextElement)doc.children[0];
+		using (Bitmap bmp = new Bitmap(1, 1))
+		using (Graphics gr = Graphics.FromImage(bmp))
+		{
+			int word = TextRenderer.MeasureText(gr, "aaa bbb", text.computedStyle.font, new Size(int.MaxValue, int.MaxValue), TextLine.FLAGS).Width;
+			bool overlap;
+			text.CreateLines(gr, word + 2, 0, out overlap);
+			Assert.Equal(new[] { "aaa bbb", "ccc" }, text.children.Cast<TextLine>().Select(l => l.text));
+			Assert.Equal(word, text.children[0].size.Width);
+			Assert.True(text.children[1].size.Height > 0);
+			Assert.False(overlap);
+			text.CreateLines(gr, word + 2, word, out overlap);	// the first line has no room for a word
+			Assert.True(overlap);
+			Assert.Equal("aaa", ((TextLine)text.children[0]).text);
+		}
+	}
+}
