@@ -7,12 +7,12 @@ public class CommandLineTests
 	[Fact]
 	public void ProgramSwitchesParseByLongAndShortName()
 	{
-		var args = Program.CreateCmdLineParser().Parse("X3Editor2.exe --wait:3 -p:\"My game\" --plugin:TextViewer notes.txt");
+		var args = Program.CreateCmdLineParser().Parse("X3Editor2.exe --wait:3 -p:\"My game\" --plugin:TextViewer notes.txt /tmp/x.txt");
 		Assert.Equal(3, args.switches["wait"].GetAsInt());
 		Assert.Equal("My game", args.switches["profile"].value);
 		Assert.Equal("TextViewer", args.switches.Find("plugin").value);
 		Assert.Null(args.switches["help"]);
-		Assert.Equal(new[] { "notes.txt" }, args.arguments);
+		Assert.Equal(new[] { "notes.txt", "/tmp/x.txt" }, args.arguments);
 	}
 
 	[Fact]

@@ -94,7 +94,7 @@ namespace GALRALIX.IO
                 var token = tokens[i];
                 if (token.Length == 0)
                     continue;
-                if (token[0] == '-' || token[0] == '/')
+                if (token[0] == '-' || (token[0] == '/' && Path.DirectorySeparatorChar == '\\'))
                 {
                     var opos = token.IndexOfAny(new char[] { ':', '=' });
                     string val = null;
