@@ -248,6 +248,7 @@ namespace GALRALIX.X3E
 				m_active = null;
 			}
 			m_instances.Remove(instance);
+			m_tabs.Focus();	// Mono's TabControl throws when the removed page holds the focus
 			m_tabs.TabPages.Remove(instance.tab);
 			((Control)instance.control).Dispose();
 			instance.tab.Dispose();
@@ -273,7 +274,7 @@ namespace GALRALIX.X3E
 			dialog.mode = X2FileDialog.Mode.save;
 			dialog.fileName = instance.fileName;
 			dialog.filter = GetFilter(new RegisteredPlugin[] { instance.registeredPlugin });
-			return dialog.ShowDialog(this) == DialogResult.OK && SaveFile(instance, dialog.fileName, dialog.filterIndex);
+			return dialog.ShowDialog(this) == DialogResult.OK && SaveFile(instance, dialog.fileName, dialog.filterIndex - 2);	// the plugin's own 0-based type; "All supported" gives -1, keep the file's compression
 		}
 
 		private bool SaveFile(PrivatePluginInstance instance, string fileName, int filterIndex)

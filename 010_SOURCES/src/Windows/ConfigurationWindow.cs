@@ -11,7 +11,6 @@ namespace GALRALIX.X3E.Forms {
 
         private IX3Editor m_editor;
         private GameProfile m_oldProfile;
-        private string m_oldMod;
 
         public ConfigurationWindow( ) {
             InitializeComponent( );
@@ -44,7 +43,6 @@ namespace GALRALIX.X3E.Forms {
             if( tree.Nodes.Count > 0 ) tree.SelectedNode = tree.Nodes[0];
 
             m_oldProfile = Program.settings.gameProfiles.loadedProfile.Clone( );
-            m_oldMod = Program.settings.activeMod;
         }
 
         private void SetCaptionColor( ) {
@@ -438,8 +436,7 @@ namespace GALRALIX.X3E.Forms {
 
             if( profile.langCode != m_oldProfile.langCode ||
                 profile.path != m_oldProfile.path ||
-                profile.version != m_oldProfile.version ||
-                Program.settings.activeMod != m_oldMod ) {
+                profile.version != m_oldProfile.version ) {
                 Program.LoadGameData( );
             }
         }

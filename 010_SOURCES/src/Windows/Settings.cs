@@ -204,7 +204,8 @@ namespace GALRALIX.X3E {
                     break;
             }
 
-            return string.IsNullOrEmpty(path) ? null : Registry.CurrentUser.OpenSubKey(path, forWriting);
+            if (string.IsNullOrEmpty(path)) return null;
+            return forWriting ? Registry.CurrentUser.CreateSubKey(path) : Registry.CurrentUser.OpenSubKey(path);
         }
 
         private string GetActiveMod() {
@@ -245,6 +246,7 @@ namespace GALRALIX.X3E {
                 if (modFileName == null) modFileName = "";
                 k.SetValue("ModName", Path.GetFileNameWithoutExtension(modFileName));
             }
+            Program.LoadGameData();
         }
     }
 }
