@@ -145,7 +145,6 @@ namespace GALRALIX.X3E.EffectEditor
 		{
 			base.PropertyChanged(val);
 			m_container.ObjectChanged(m_dummy);
-			ShowDummy();
 		}
 	}
 }

@@ -85,14 +85,21 @@ namespace GALRALIX.X3E.EffectEditor
 
 		void IPlugin.OnObjectSelected(object o)
 		{
+			EffectBase selected = o == m_effect ? m_element : null;
 			m_effect = (Effect)o;
 			ShowEffect();
 			m_elements.Items.Clear();
 			foreach (EffectBase element in m_effect.effects)
 				m_elements.Items.Add(ElementText(element)).Tag = element;
 			ShowElement(null);
-			if (m_elements.Items.Count > 0)
-				m_elements.Items[0].Selected = true;
+			foreach (ListViewItem item in m_elements.Items)
+			{
+				if (selected == null || item.Tag == selected)
+				{
+					item.Selected = true;
+					break;
+				}
+			}
 		}
 
 		bool IPlugin.CanPasteObject(object obj)
@@ -212,10 +219,6 @@ namespace GALRALIX.X3E.EffectEditor
 			}
 			base.PropertyChanged(val);
 			m_container.ObjectChanged(m_effect);
-			ShowEffect();
-			foreach (ListViewItem item in m_elements.Items)
-				item.Text = ElementText((EffectBase)item.Tag);
-			ShowElement(m_element);
 		}
 	}
 }

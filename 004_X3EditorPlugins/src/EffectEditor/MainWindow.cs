@@ -151,6 +151,8 @@ namespace GALRALIX.X3E.EffectEditor
 				if (item.Tag == obj)
 					UpdateItem(item);
 			}
+			if (obj == selectedObject)
+				m_view.OnObjectSelected(obj);
 		}
 
 		#endregion

@@ -61,7 +61,7 @@ namespace GALRALIX.X3E.TDebugger
 			m_templates.SelectedItem = selected;
 			m_filling = false;
 			if (m_templates.Items.Count == 0)
-				ShowMessage(string.Format("There are no templates in '{0}'. Choose the template folder in the settings (plugins/TDebugger).", templateFolder));
+				ShowMessage(string.Format("There are no templates in '{0}'. Choose the template folder in Tools > Configuration > Plugins > TDebugger.", templateFolder));
 		}
 
 		/// <summary>The first template whose objectName is part of the file name, or null.</summary>

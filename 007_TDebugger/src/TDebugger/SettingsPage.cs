@@ -20,7 +20,7 @@ namespace GALRALIX.X3E.TDebugger
 					if (dlg.ShowDialog(this) == DialogResult.OK)
 						m_folder.Text = dlg.SelectedPath;
 			};
-			Panel row = new Panel { Dock = DockStyle.Top, Height = m_folder.Height };
+			Panel row = new Panel { Dock = DockStyle.Top, Height = browse.Height };
 			row.Controls.Add(m_folder);
 			row.Controls.Add(browse);
 			Controls.Add(row);
