@@ -174,7 +174,7 @@ public class JobEditorTests
 		menu[1].PerformClick();
 		list.Items[0].Selected = true;
 		System.Windows.Forms.Timer yes = new System.Windows.Forms.Timer { Interval = 50 };
-		yes.Tick += delegate { SendKeys.SendWait("{ENTER}"); foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray()) f.DialogResult = DialogResult.Yes; };
+		yes.Tick += delegate { foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Text == "Job Editor").ToArray()) f.DialogResult = DialogResult.Yes; };
 		yes.Start();
 		menu[2].PerformClick();
 		yes.Dispose();
@@ -206,5 +206,8 @@ public class JobEditorTests
 
 		// no JobWings: the wing shows no jobs
 		Assert.Empty(Find<ListView>(window, l => l.Parent.Text == "Wingmen").Items);
+
+		File.WriteAllText(file, "12;\n" + Line(10, 1));
+		Assert.Contains("8, 9, 10, 14, 16", Assert.Throws<DocumentVersionNotSupportedException>(() => Open(file, false)).Message);
 	}
 }
