@@ -7,6 +7,9 @@ using System.Windows.Forms;
 using GALRALIX.X3E;
 using Xunit;
 
+// Mono's WinForms is not safe to drive from several test threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 public class ShellTestDescriptor : IX3EditorPluginDescriptor
 {
 	public void Register(IX3PluginRegistration registration)
