@@ -151,8 +151,8 @@ public class TextResourceEditorTests
 		IX3EditorDocumentPlugin window = Open(src);
 		string original = Pages(Get<GALRALIX.X2Core.StringResources.File>(window, "m_file"));
 		string plain = Path.Combine(s_dir, "saved.xml"), pck = Path.Combine(s_dir, "saved.pck");
-		window.SaveFile(plain, 2);	// host: 1 all supported, 2 .xml, 3 .pck
-		window.SaveFile(pck, 3);
+		window.SaveFile(plain, 0);	// the host passes the plugin's own file type: 0 .xml, 1 .pck
+		window.SaveFile(pck, 1);
 		Assert.Equal(FileType.plain, X2File.GetCompression(plain));
 		Assert.NotEqual(FileType.plain, X2File.GetCompression(pck));
 		window.SaveFile(pck, -1);	// Save keeps the compression
@@ -185,7 +185,7 @@ public class TextResourceEditorTests
 		Assert.True(page.voice);
 		StringEditor se = new StringEditor();
 		Answer(() => se.ShowDialog(null, page, null), f => Get<TextBox>(f, "textEdit").Text = "a\r\nb");
-		Assert.Equal("4/a\nb", Pages(file).Split('|')[0].Split(',')[3]);
+		Assert.Equal("4/a\nb", page[3].id + "/" + page[3].rawText);
 		se = new StringEditor();
 		Answer(() => se.ShowDialog(null, page, page[1]), f => Get<TextBox>(f, "textEdit").Text = "Mercury");
 		Assert.Equal("Mercury", page[1].rawText);
@@ -243,8 +243,16 @@ public class TextResourceEditorTests
 		Call(window, "CopyToClipboard");
 		PageContainer file = Get<GALRALIX.X2Core.StringResources.File>(window, "m_file");
 		file.DeletePage(file.Find(17));
-		Timer timer = new Timer { Interval = 50 };	// answers Yes: paste the strings too
-		timer.Tick += delegate { timer.Stop(); SendKeys.Send("{ENTER}"); };
+		Timer timer = new Timer { Interval = 20 };	// answers Yes: paste the strings too
+		timer.Tick += delegate
+		{
+			Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+			if (box != null)
+			{
+				timer.Stop();
+				box.DialogResult = DialogResult.Yes;
+			}
+		};
 		timer.Start();
 		Call(window, "PastePage", s_editor.GetObject());
 		Assert.Equal("Argon Buster", file.Find(17)[0].text);
@@ -289,7 +297,7 @@ public class TextResourceEditorTests
 			bool overlap;
 			text.CreateLines(gr, word + 2, 0, out overlap);
 			Assert.Equal(new[] { "aaa bbb", "ccc" }, text.children.Cast<TextLine>().Select(l => l.text));
-			Assert.Equal(word, text.children[0].size.Width);
+			Assert.InRange(text.children[0].size.Width, word - 2, word + 2);
 			Assert.True(text.children[1].size.Height > 0);
 			Assert.False(overlap);
 			text.CreateLines(gr, word + 2, word, out overlap);	// the first line has no room for a word

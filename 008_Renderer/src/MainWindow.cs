@@ -923,7 +923,7 @@ namespace GALRALIX.X3E.TextResourceEditor
 		private void UpdateCaption(string fileName)
 		{
 			m_editor.caption = fileName;
-			m_editor.tabName = Path.GetFileName(fileName);
+			m_editor.tabName = Path.GetFileName(fileName.Replace('\\', '/'));	// catalog names use \ also under Mono
 		}
 
 		void IX3EditorDocumentPlugin.SaveFile(string fileName, int filterIndex)
@@ -932,7 +932,7 @@ namespace GALRALIX.X3E.TextResourceEditor
 			if (filterIndex == -1)
 				compression = File.GetCompression(fileName);
 			if (compression == FileType.X2FD_None)
-				compression = filterIndex == 3 ? m_editor.settings.compressionType : FileType.X2FD_NoHeader; // host filter: 1 all supported, 2 .xml, 3 .pck, 4 all files
+				compression = filterIndex == 1 ? m_editor.settings.compressionType : FileType.X2FD_NoHeader;
 			using (File dst = File.OpenConvert(fileName, CreateDisposition.CreateAlways, compression))
 			{
 				this.dataSource.SaveToFile(dst);

@@ -45,9 +45,12 @@ namespace GALRALIX.X3E.TextResourceEditor.Renderer
 				AddLine(gr, line);
 		}
 
+		// measured with a bar after the text, as Mono leaves trailing white space out
 		private Size Measure(Graphics gr, string s)
 		{
-			return TextRenderer.MeasureText(gr, s, computedStyle.font, new Size(int.MaxValue, int.MaxValue), TextLine.FLAGS);
+			Size size = TextRenderer.MeasureText(gr, s + "|", computedStyle.font, new Size(int.MaxValue, int.MaxValue), TextLine.FLAGS);
+			size.Width -= TextRenderer.MeasureText(gr, "|", computedStyle.font, new Size(int.MaxValue, int.MaxValue), TextLine.FLAGS).Width;
+			return size;
 		}
 
 		private void AddLine(Graphics gr, string s)
