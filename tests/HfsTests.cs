@@ -7,6 +7,7 @@ using GALRALIX.X2Core.X2FD;
 using GALRALIX.X3E;
 using Xunit;
 using X2File = GALRALIX.X2Core.X2FD.File;
+using Path = System.IO.Path;
 
 [Collection("Program")]
 public class HfsTests
@@ -126,6 +127,33 @@ public class HfsTests
 
 			Assert.Equal("first", Program.stringResources.GetString(17, 1).text);
 			Assert.Equal("second", Program.stringResources.GetString(17, 2).text);
+		}
+		finally
+		{
+			Program.settings.gameProfiles.loadedProfile = saved;
+			Program.fileSystem = savedVfs;
+		}
+	}
+
+	[Fact]
+	public void ActivatingAModReloadsTheGameFileSystemWithIt()
+	{
+		string game = X2FDTests.TempDir();
+		X2FDTests.WriteCatalog(game, "01", @"types\TShips.txt", "base");
+		Directory.CreateDirectory(Path.Combine(game, "mods"));
+		X2FDTests.WriteCatalog(Path.Combine(game, "mods"), "mymod", @"types\TShips.txt", "mod");
+		if (Program.settings.gameProfiles == null)
+			Program.settings.gameProfiles = new GameProfiles(Program.settings);
+		GameProfile saved = Program.settings.gameProfiles.loadedProfile;
+		MergedHfs savedVfs = Program.fileSystem;
+		try
+		{
+			Program.settings.gameProfiles.loadedProfile = new GameProfile("X3") { path = game, langCode = 44,
+				version = new GameVersion(GameVersion.MajorVersion.X3R, GameVersion.MinorVersion.normal) };
+			Program.settings.activeMod = Path.Combine(game, "mods", "mymod.cat");
+			Assert.Equal("mod", Text(Program.fileSystem, @"types\TShips.txt"));
+			Program.settings.activeMod = null;
+			Assert.Equal("base", Text(Program.fileSystem, @"types\TShips.txt"));
 		}
 		finally
 		{
