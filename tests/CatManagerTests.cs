@@ -2,18 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using GALRALIX.Data;
 using GALRALIX.Win32;
 using GALRALIX.X2Core.HFS;
 using GALRALIX.X2Core.X2FD;
 using GALRALIX.X3E;
 using GALRALIX.X3E.CatManager;
 using Xunit;
+using static PluginTestSupport;
 using X2File = GALRALIX.X2Core.X2FD.File;
 using Path = System.IO.Path;
 using FileInfo = System.IO.FileInfo;
@@ -23,37 +21,17 @@ public class CatManagerTests
 {
 	static CatManagerTests()
 	{
-		// the plugin is CatManager.plugin, which the runtime does not probe for
-		AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
-		{
-			string path = Path.Combine(Path.GetDirectoryName(new Uri(typeof(CatManagerTests).Assembly.CodeBase).LocalPath), new System.Reflection.AssemblyName(e.Name).Name + ".plugin");
-			return System.IO.File.Exists(path) ? System.Reflection.Assembly.Load(System.IO.File.ReadAllBytes(path)) : null;
-		};
-		// no game profile: the default compression of the game version
-		if (Program.settings.gameProfiles == null)
-			Program.settings.gameProfiles = new GameProfiles(Program.settings);
+		ResolvePlugins();
+		UseDefaultGameProfiles();
 	}
 
 	// the host as the plugin sees it: in-memory settings, no other components
-	class Editor : RealProxy
-	{
-		public Settings settings = new Settings();
-		public Editor() : base(typeof(IX3Editor)) { settings.Init(new XmlSettings().root); }
-		public override IMessage Invoke(IMessage msg)
-		{
-			IMethodCallMessage call = (IMethodCallMessage)msg;
-			object ret = null;
-			if (call.MethodName == "get_settings")
-				ret = settings;
-			else if (call.MethodName == "get_components")
-				ret = new IX3ComponentInfo[0];
-			return new ReturnMessage(ret, null, 0, call.LogicalCallContext, call);
-		}
-	}
-
 	static IX3Editor NewEditor()
 	{
-		return (IX3Editor)new Editor().GetTransparentProxy();
+		FakeHost editor = new FakeHost(typeof(IX3Editor));
+		editor.values["settings"] = NewSettings();
+		editor.values["components"] = new IX3ComponentInfo[0];
+		return (IX3Editor)editor.GetTransparentProxy();
 	}
 
 	static string Text(string name)
@@ -74,17 +52,6 @@ public class CatManagerTests
 			using (X2File f = X2File.OpenConvert(cat + "::" + e[0], CreateDisposition.CreateAlways, FileType.pck))
 				f.Write(Encoding.ASCII.GetBytes(e[1]), 0, e[1].Length);
 		return cat;
-	}
-
-	static T Find<T>(Control parent) where T : Control
-	{
-		foreach (Control c in parent.Controls)
-		{
-			T found = c as T ?? Find<T>(c);
-			if (found != null)
-				return found;
-		}
-		return null;
 	}
 
 	// runs the dialogs' part of the user: answer is called with each form that opens

@@ -9,6 +9,7 @@ using GALRALIX.X3E.Config.Pages;
 using GALRALIX.X3E.Forms;
 using GALRALIX.X3E.StaticPlugins;
 using Xunit;
+using static PluginTestSupport;
 
 public class TestAssociationsDescriptor : IX3EditorPluginDescriptor
 {
@@ -60,17 +61,6 @@ public class ConfigTests
 		s_window = new MainWindow();
 		s_window.Show();
 		return s_window;
-	}
-
-	static T Find<T>(Control parent) where T : Control
-	{
-		foreach (Control c in parent.Controls)
-		{
-			T found = c as T ?? Find<T>(c);
-			if (found != null)
-				return found;
-		}
-		return null;
 	}
 
 	[Fact]

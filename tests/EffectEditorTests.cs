@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Text;
 using System.Windows.Forms;
 using GALRALIX.X2Core.X2FD;
@@ -10,6 +8,7 @@ using GALRALIX.X3E;
 using GALRALIX.X3E.EffectEditor;
 using GALRALIX.X3E.ObjectProperties;
 using Xunit;
+using static PluginTestSupport;
 using File = System.IO.File;
 using Path = System.IO.Path;
 using X2File = GALRALIX.X2Core.X2FD.File;
@@ -18,11 +17,7 @@ public class EffectEditorTests
 {
 	static EffectEditorTests()
 	{
-		// the plugin is EffectEditor.plugin, which the runtime does not probe for
-		string plugin = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EffectEditor.plugin");
-		System.Reflection.Assembly loaded = null;
-		AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
-			new System.Reflection.AssemblyName(e.Name).Name == "EffectEditor" ? loaded = loaded ?? System.Reflection.Assembly.Load(File.ReadAllBytes(plugin)) : null;
+		ResolvePlugins();
 	}
 
 	static string s_dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "x3e-fx-" + Guid.NewGuid().ToString("N"))).FullName;
@@ -132,25 +127,7 @@ public class EffectEditorTests
 		Assert.Equal("Size scale", DynamicProperties.GetNicePropertyName("SIZE_SCALE"));
 	}
 
-	// the host as the plugin sees it
-	class Fake : RealProxy
-	{
-		public Dictionary<string, object> values = new Dictionary<string, object>();
-		public Fake(Type type) : base(type) { }
-		public override IMessage Invoke(IMessage msg)
-		{
-			IMethodCallMessage call = (IMethodCallMessage)msg;
-			string name = call.MethodName.StartsWith("get_") || call.MethodName.StartsWith("set_") ? call.MethodName.Substring(4) : "object";
-			object ret = null;
-			if (call.MethodName.StartsWith("set_") || call.MethodName == "SetObject")
-				values[name] = call.Args[0];
-			else
-				values.TryGetValue(name, out ret);
-			return new ReturnMessage(ret, null, 0, call.LogicalCallContext, call);
-		}
-	}
-
-	static IX3EditorDocumentPlugin Open(Fake editor, string file)
+	static IX3EditorDocumentPlugin Open(FakeHost editor, string file)
 	{
 		IX3EditorDocumentPlugin plugin = (IX3EditorDocumentPlugin)((IX3EditorPluginDescriptor)new EffectDescriptor()).CreatePlugin();
 		plugin.OnInstanceCreated((IX3Editor)editor.GetTransparentProxy(), CreateReason.openFile);
@@ -169,11 +146,11 @@ public class EffectEditorTests
 	[Fact]
 	public void MainWindowOpensEachKindAndSavesNewAndPastedObjects()
 	{
-		Fake editor = new Fake(typeof(IX3Editor));
-		Fake plugin = new Fake(typeof(IPluginInstance));
+		FakeHost editor = new FakeHost(typeof(IX3Editor));
+		FakeHost plugin = new FakeHost(typeof(IPluginInstance));
 		editor.values["dirty"] = false;
 		editor.values["editor"] = editor.values["plugin"] = plugin.GetTransparentProxy();
-		editor.values["clipboard"] = new Fake(typeof(IX3Clipboard)).GetTransparentProxy();
+		editor.values["clipboard"] = new FakeHost(typeof(IX3Clipboard)).GetTransparentProxy();
 
 		string particles = Path.Combine(s_dir, "Particle3.txt"), effects = Path.Combine(s_dir, "Effects.txt"), dummies = Path.Combine(s_dir, "Dummies.pck");
 		File.WriteAllText(particles, PARTICLES);

@@ -115,8 +115,7 @@ public class HfsTests
 			@"t\440001.xml", "<language id=\"44\"><page id=\"17\"><t id=\"1\">first</t><t id=\"2\">first</t></page></language>",
 			@"t\490001.xml", "<language id=\"49\"><page id=\"17\"><t id=\"1\">german</t></page></language>");
 		WriteLoose(game, @"t\440002.xml", "<language id=\"44\"><page id=\"17\"><t id=\"2\">second</t></page></language>");
-		if (Program.settings.gameProfiles == null)
-			Program.settings.gameProfiles = new GameProfiles(Program.settings);
+		PluginTestSupport.UseDefaultGameProfiles();
 		GameProfile saved = Program.settings.gameProfiles.loadedProfile;
 		MergedHfs savedVfs = Program.fileSystem;
 		try
@@ -142,8 +141,7 @@ public class HfsTests
 		X2FDTests.WriteCatalog(game, "01", @"types\TShips.txt", "base");
 		Directory.CreateDirectory(Path.Combine(game, "mods"));
 		X2FDTests.WriteCatalog(Path.Combine(game, "mods"), "mymod", @"types\TShips.txt", "mod");
-		if (Program.settings.gameProfiles == null)
-			Program.settings.gameProfiles = new GameProfiles(Program.settings);
+		PluginTestSupport.UseDefaultGameProfiles();
 		GameProfile saved = Program.settings.gameProfiles.loadedProfile;
 		MergedHfs savedVfs = Program.fileSystem;
 		try

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Windows.Forms;
-using GALRALIX.Data;
 using GALRALIX.X2Core.HFS;
 using GALRALIX.X2Core.X2FD;
 using GALRALIX.X3E;
@@ -13,6 +10,7 @@ using GALRALIX.X3E.JobEditor;
 using GALRALIX.X3E.ObjectProperties;
 using GALRALIX.X3E.TObjects;
 using Xunit;
+using static PluginTestSupport;
 using Path = System.IO.Path;
 using File = System.IO.File;
 using X2File = GALRALIX.X2Core.X2FD.File;
@@ -22,44 +20,22 @@ public class JobEditorTests
 {
 	static JobEditorTests()
 	{
-		// the plugin is JobEditor.plugin, which the runtime does not probe for (and Mono's shadow copy cannot load from its path)
-		string plugin = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JobEditor.plugin");
-		System.Reflection.Assembly loaded = null;
-		AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
-			new System.Reflection.AssemblyName(e.Name).Name == "JobEditor" ? loaded = loaded ?? System.Reflection.Assembly.Load(File.ReadAllBytes(plugin)) : null;
-		if (Program.settings.gameProfiles == null)
-			Program.settings.gameProfiles = new GameProfiles(Program.settings);
+		ResolvePlugins();
+		UseDefaultGameProfiles();
 	}
 
 	// the host as the plugin sees it: in-memory settings, the given game files and texts
-	class Editor : RealProxy
+	static IX3Editor NewEditor(Hfs fs, Resources texts)
 	{
-		Dictionary<string, object> m_values = new Dictionary<string, object>();
-		public Editor(Type type) : base(type) { }
-		public Editor(Hfs fs, Resources texts) : base(typeof(IX3Editor))
-		{
-			Settings settings = new Settings();
-			settings.Init(new XmlSettings().root);
-			m_values["settings"] = settings;
-			m_values["fileSystem"] = fs;
-			m_values["stringResources"] = texts;
-			m_values["typeFiles"] = new TFileRepository();
-			m_values["dirty"] = false;
-			Editor plugin = new Editor(typeof(IPluginInstance));
-			plugin.m_values["pluginName"] = "Job Editor";
-			m_values["plugin"] = plugin.GetTransparentProxy();
-		}
-		public override IMessage Invoke(IMessage msg)
-		{
-			IMethodCallMessage call = (IMethodCallMessage)msg;
-			object ret = null;
-			string name = call.MethodName.Substring(4);
-			if (call.MethodName.StartsWith("set_"))
-				m_values[name] = call.Args[0];
-			else if (call.MethodName.StartsWith("get_"))
-				m_values.TryGetValue(name, out ret);
-			return new ReturnMessage(ret, null, 0, call.LogicalCallContext, call);
-		}
+		FakeHost editor = new FakeHost(typeof(IX3Editor)), plugin = new FakeHost(typeof(IPluginInstance));
+		editor.values["settings"] = NewSettings();
+		editor.values["fileSystem"] = fs;
+		editor.values["stringResources"] = texts;
+		editor.values["typeFiles"] = new TFileRepository();
+		editor.values["dirty"] = false;
+		plugin.values["pluginName"] = "Job Editor";
+		editor.values["plugin"] = plugin.GetTransparentProxy();
+		return (IX3Editor)editor.GetTransparentProxy();
 	}
 
 	static string s_dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "x3e-jobs-" + Guid.NewGuid().ToString("N"))).FullName;
@@ -77,26 +53,13 @@ public class JobEditorTests
 		Hfs fs = withGameFiles ? HfsBuilder.CreateVfs(game, new GameVersion(GameVersion.MajorVersion.X3TC, GameVersion.MinorVersion.X3TC), null) : HfsBuilder.CreateEmptyVfs();
 
 		IX3EditorPlugin plugin = ((IX3EditorPluginDescriptor)new JobEditorPlugin()).CreatePlugin();
-		plugin.OnInstanceCreated((IX3Editor)new Editor(fs, texts).GetTransparentProxy(), CreateReason.openFile);
+		plugin.OnInstanceCreated(NewEditor(fs, texts), CreateReason.openFile);
 		Form form = new Form { Size = new System.Drawing.Size(900, 700) };
 		form.Controls.Add((Control)plugin);
 		((Control)plugin).Dock = DockStyle.Fill;
 		form.Show();
 		((IX3EditorDocumentPlugin)plugin).OpenFile(file);
 		return (Control)plugin;
-	}
-
-	static T Find<T>(Control parent, Func<T, bool> match = null) where T : Control
-	{
-		foreach (Control c in parent.Controls)
-		{
-			T found = c as T;
-			if (found == null || (match != null && !match(found)))
-				found = Find<T>(c, match);
-			if (found != null)
-				return found;
-		}
-		return null;
 	}
 
 	// One Jobs line of a version, every column set: ints distinct, flags 0/1, strings named; classification "trader".

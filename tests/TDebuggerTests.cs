@@ -2,15 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Text;
 using System.Windows.Forms;
-using GALRALIX.Data;
 using GALRALIX.X2Core.Text;
 using GALRALIX.X3E;
 using GALRALIX.X3E.TDebugger;
 using Xunit;
+using static PluginTestSupport;
 using X2FD = GALRALIX.X2Core.X2FD;
 using TObject = GALRALIX.X3E.TDebugger.Object;
 using MainWindow = GALRALIX.X3E.TDebugger.MainWindow;
@@ -20,30 +18,8 @@ public class TDebuggerTests
 {
 	static TDebuggerTests()
 	{
-		// TDebugger.plugin is not probed for by the runtime
-		string plugin = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TDebugger.plugin");
-		System.Reflection.Assembly loaded = null;
-		AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
-			new System.Reflection.AssemblyName(e.Name).Name == "TDebugger" ? loaded = loaded ?? System.Reflection.Assembly.Load(File.ReadAllBytes(plugin)) : null;
-		if (Program.settings.gameProfiles == null)
-			Program.settings.gameProfiles = new GameProfiles(Program.settings);
-	}
-
-	// the host as the plugin sees it: properties kept in memory
-	class Fake : RealProxy
-	{
-		public Dictionary<string, object> values = new Dictionary<string, object>();
-		public Fake(Type type) : base(type) { }
-		public override IMessage Invoke(IMessage msg)
-		{
-			IMethodCallMessage call = (IMethodCallMessage)msg;
-			object ret = null;
-			if (call.MethodName.StartsWith("set_"))
-				values[call.MethodName.Substring(4)] = call.Args[0];
-			else if (call.MethodName.StartsWith("get_"))
-				values.TryGetValue(call.MethodName.Substring(4), out ret);
-			return new ReturnMessage(ret, null, 0, call.LogicalCallContext, call);
-		}
+		ResolvePlugins();
+		UseDefaultGameProfiles();
 	}
 
 	const string TEMPLATE = "// lasers\nparseFlags = tfile;\nobjectName = TLaser;\nstructure {\n\tvalue int version;\n\tvalue int count \"objects\";\n" +
@@ -65,29 +41,17 @@ public class TDebuggerTests
 		return file;
 	}
 
-	static T Find<T>(Control parent) where T : Control
-	{
-		foreach (Control c in parent.Controls)
-		{
-			T found = c as T ?? Find<T>(c);
-			if (found != null)
-				return found;
-		}
-		return null;
-	}
-
 	// the template folder chosen on the plugin's settings page, then a document opened in the plugin
 	// (no plugin types in signatures: xunit reads them before the static constructor resolves the plugin)
 	static Control Open(string file)
 	{
 		if (s_settings == null)
 		{
-			s_settings = new Settings();
-			s_settings.Init(new XmlSettings().root);
+			s_settings = NewSettings();
 			string templates = Directory.CreateDirectory(Path.Combine(s_dir, "templates")).FullName;
 			File.WriteAllText(Path.Combine(templates, "a-ships.tpl"), "objectName = TShips;\nstructure {\n\tvalue int version;\n}\n");
 			File.WriteAllText(Path.Combine(templates, "lasers.tpl"), TEMPLATE);
-			Fake manager = new Fake(typeof(IX3SettingsManager));
+			FakeHost manager = new FakeHost(typeof(IX3SettingsManager));
 			manager.values["settings"] = s_settings;
 			IX3SettingsPage page = new SettingsPage();
 			page.OnCreated((IX3SettingsManager)manager.GetTransparentProxy());
@@ -95,7 +59,7 @@ public class TDebuggerTests
 			Find<TextBox>((Control)page).Text = templates;
 			page.OnClosing();
 		}
-		Fake editor = new Fake(typeof(IX3Editor));
+		FakeHost editor = new FakeHost(typeof(IX3Editor));
 		editor.values["settings"] = s_settings;
 		MainWindow window = new MainWindow();
 		IX3EditorDocumentPlugin plugin = window;

@@ -4,16 +4,14 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Windows.Forms;
-using GALRALIX.Data;
 using GALRALIX.UI;
 using GALRALIX.X2Core.StringResources;
 using GALRALIX.X3E;
 using GALRALIX.X3E.TextResourceEditor;
 using GALRALIX.X3E.TextResourceEditor.Renderer;
 using Xunit;
+using static PluginTestSupport;
 using File = System.IO.File;
 using Path = System.IO.Path;
 using X2File = GALRALIX.X2Core.X2FD.File;
@@ -24,47 +22,21 @@ public class TextResourceEditorTests
 {
 	static TextResourceEditorTests()
 	{
-		// the plugin is TextResourceEditor.plugin, which the runtime does not probe for
-		string plugin = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TextResourceEditor.plugin");
-		Assembly loaded = null;
-		AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
-			new AssemblyName(e.Name).Name == "TextResourceEditor" ? loaded = loaded ?? Assembly.Load(File.ReadAllBytes(plugin)) : null;
-		if (Program.settings.gameProfiles == null)
-			Program.settings.gameProfiles = new GameProfiles(Program.settings);
+		ResolvePlugins();
+		UseDefaultGameProfiles();
 	}
 
 	// the host as the plugin sees it: in-memory settings, the given game texts, a clipboard
-	class Editor : RealProxy, IX3Clipboard
+	static FakeHost NewEditor(Resources texts)
 	{
-		Dictionary<string, object> m_values = new Dictionary<string, object>();
-		object m_clip;
-		public Editor(Type type) : base(type) { }
-		public Editor(Resources texts) : base(typeof(IX3Editor))
-		{
-			Settings settings = new Settings();
-			settings.Init(new XmlSettings().root);
-			m_values["settings"] = settings;
-			m_values["stringResources"] = texts;
-			m_values["clipboard"] = this;
-			Editor plugin = new Editor(typeof(IPluginInstance));
-			plugin.m_values["pluginName"] = "Text Resource Editor";
-			plugin.m_values["pluginID"] = "TextResourceEditor";
-			m_values["plugin"] = plugin.GetTransparentProxy();
-		}
-		public object this[string name] { get { object v; m_values.TryGetValue(name, out v); return v; } }
-		public void SetObject(object o) { m_clip = o; }
-		public object GetObject() { return m_clip; }
-		public override IMessage Invoke(IMessage msg)
-		{
-			IMethodCallMessage call = (IMethodCallMessage)msg;
-			object ret = null;
-			string name = call.MethodName.Substring(4);
-			if (call.MethodName.StartsWith("set_"))
-				m_values[name] = call.Args[0];
-			else if (call.MethodName.StartsWith("get_"))
-				m_values.TryGetValue(name, out ret);
-			return new ReturnMessage(ret, null, 0, call.LogicalCallContext, call);
-		}
+		FakeHost editor = new FakeHost(typeof(IX3Editor)), plugin = new FakeHost(typeof(IPluginInstance));
+		editor.values["settings"] = NewSettings();
+		editor.values["stringResources"] = texts;
+		editor.values["clipboard"] = new FakeHost(typeof(IX3Clipboard)).GetTransparentProxy();
+		plugin.values["pluginName"] = "Text Resource Editor";
+		plugin.values["pluginID"] = "TextResourceEditor";
+		editor.values["plugin"] = plugin.GetTransparentProxy();
+		return editor;
 	}
 
 	static string s_dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "x3e-tre-" + Guid.NewGuid().ToString("N"))).FullName;
@@ -83,12 +55,12 @@ public class TextResourceEditorTests
 		return o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(o, args);
 	}
 
-	static Editor s_editor;
+	static FakeHost s_editor;
 
 	static IX3EditorDocumentPlugin Create(CreateReason reason, Resources texts = null)
 	{
 		IX3EditorPlugin plugin = ((IX3EditorPluginDescriptor)new TextResourceEditorDescriptor()).CreatePlugin();
-		s_editor = new Editor(texts ?? new Resources());
+		s_editor = NewEditor(texts ?? new Resources());
 		plugin.OnInstanceCreated((IX3Editor)s_editor.GetTransparentProxy(), reason);
 		Form form = new Form { Size = new Size(900, 700) };
 		form.Controls.Add((Control)plugin);
@@ -141,7 +113,7 @@ public class TextResourceEditorTests
 		OwnerDrawListView strings = Get<OwnerDrawListView>(window, "stringView");
 		Assert.Equal(new[] { "Argon Buster", "Buster", "Nova\nline two (c)" }, strings.Items.Cast<OwnerDrawListView.Item>().Select(i => i.SubItems[1].Text));
 		Assert.Equal("Argon Buster", Get<Control>(window, "stringPreview").Text);
-		Assert.Equal("0001-L044.xml", s_editor["tabName"]);
+		Assert.Equal("0001-L044.xml", s_editor.values["tabName"]);
 	}
 
 	[Fact]
@@ -167,7 +139,7 @@ public class TextResourceEditorTests
 		Resources texts = new Resources();
 		texts.Load(new[] { Write("0001-L044-mem.xml", XML) });
 		Control window = (Control)Create(CreateReason.NewFileTemplate, texts);
-		Assert.Equal("Strings in memory", s_editor["tabName"]);
+		Assert.Equal("Strings in memory", s_editor.values["tabName"]);
 		Assert.Equal(2, Get<ListView>(window, "pageView").Items.Count);
 	}
 
@@ -195,7 +167,7 @@ public class TextResourceEditorTests
 	public void NewFileDialogCreatesAnEmptyFileOfTheLanguage()
 	{
 		string name = Path.Combine(s_dir, "0001-L049.pck");
-		NewFileDialog dlg = new NewFileDialog((IX3Editor)new Editor(new Resources()).GetTransparentProxy());
+		NewFileDialog dlg = new NewFileDialog((IX3Editor)NewEditor(new Resources()).GetTransparentProxy());
 		Answer(() => dlg.ShowDialog(), f => { Get<TextBox>(f, "nameEdit").Text = name; Get<NumericUpDown>(f, "languageEdit").Value = 49; });
 		Assert.Equal(name, dlg.fileName);
 		Assert.NotEqual(FileType.plain, X2File.GetCompression(name));
@@ -254,7 +226,7 @@ public class TextResourceEditorTests
 			}
 		};
 		timer.Start();
-		Call(window, "PastePage", s_editor.GetObject());
+		Call(window, "PastePage", ((IX3Clipboard)s_editor.values["clipboard"]).GetObject());
 		Assert.Equal("Argon Buster", file.Find(17)[0].text);
 	}
 

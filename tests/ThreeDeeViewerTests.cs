@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Text;
 using System.Windows.Forms;
 using GALRALIX.X3E;
@@ -13,14 +11,9 @@ using Bin = GALRALIX.X3E.ThreeDeeViewer.Graphics.BinaryLoader;
 
 public class ThreeDeeViewerTests
 {
-	// the plugin is ThreeDeeViewer.plugin, which the runtime does not probe for
 	static ThreeDeeViewerTests()
 	{
-		AppDomain.CurrentDomain.AssemblyResolve += (s, e) => {
-			string path = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ThreeDeeViewerTests).Assembly.CodeBase).LocalPath),
-				new System.Reflection.AssemblyName(e.Name).Name + ".plugin");
-			return File.Exists(path) ? System.Reflection.Assembly.Load(File.ReadAllBytes(path)) : null;
-		};
+		PluginTestSupport.ResolvePlugins();
 	}
 
 	// big-endian writer for BOB1/CUT1 bytes
@@ -81,16 +74,6 @@ public class ThreeDeeViewerTests
 		w.T("BODY").I(2);
 		Body(Body(w)).T("/BOD").T("/BOB");
 		return w;
-	}
-
-	// an editor without game files or settings
-	class Editor : RealProxy
-	{
-		public Editor() : base(typeof(IX3Editor)) { }
-		public override IMessage Invoke(IMessage msg)
-		{
-			return new ReturnMessage(null, null, 0, null, (IMethodCallMessage)msg);
-		}
 	}
 
 	class Surface : Control
@@ -199,7 +182,8 @@ public class ThreeDeeViewerTests
 		File.WriteAllBytes(path + ".bad", new byte[] { 0x42, 0x4F, 0x42, 0x31, 0, 0 });
 		Surface surface = new Surface();
 		surface.Size = new System.Drawing.Size(200, 100);
-		X3DEngine engine = new X3DEngine(surface, (IX3Editor)new Editor().GetTransparentProxy());
+		// an editor without game files or settings
+		X3DEngine engine = new X3DEngine(surface, (IX3Editor)new FakeHost(typeof(IX3Editor)).GetTransparentProxy());
 		try
 		{
 			Scene.Node node;

@@ -98,13 +98,11 @@ namespace GALRALIX.X3E
 			while (m_toolbar.Items.Count > m_toolbarItems)
 				m_toolbar.Items.RemoveAt(m_toolbarItems);
 			m_toolsMenu.DropDownItems.Clear();
-			foreach (Tool tool in Program.settings.customTools)
+			foreach (Tool t in Program.settings.customTools)
 			{
-				Tool t = tool;
-				MultiIcon icon = t.LoadIcon();
-				AddItem(m_toolsMenu.DropDownItems, t.name, icon, Keys.None, delegate { RunTool(t); });
+				ToolStripMenuItem item = AddItem(m_toolsMenu.DropDownItems, t.name, t.LoadIcon(), Keys.None, delegate { RunTool(t); });
 				if (t.showInToolbar)
-					m_toolbar.Items.Add(null, icon != null ? icon.ToImage(new Size(16, 16)) : null, delegate { RunTool(t); }).ToolTipText = t.name;
+					m_toolbar.Items.Add(null, item.Image, delegate { RunTool(t); }).ToolTipText = t.name;
 			}
 			if (m_toolsMenu.DropDownItems.Count > 0)
 				m_toolsMenu.DropDownItems.Add(new ToolStripSeparator());
@@ -268,8 +266,6 @@ namespace GALRALIX.X3E
 
 		private bool SaveAs(PrivatePluginInstance instance)
 		{
-			if (instance == null)
-				return false;
 			X2FileDialog dialog = new X2FileDialog();
 			dialog.mode = X2FileDialog.Mode.save;
 			dialog.fileName = instance.fileName;

@@ -116,9 +116,7 @@ namespace GALRALIX.X2Core.X2FD
 			using (FileStream dat = new FileStream(m_datPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 			{
 				dat.Position = e.offset;
-				int read = 0, n;
-				while (read < data.Length && (n = dat.Read(data, read, data.Length - read)) > 0)
-					read += n;
+				File.ReadFully(dat, data);
 			}
 			Xor(data);
 			return data;

@@ -145,11 +145,20 @@ namespace GALRALIX.X2Core.X2FD
 			using (FileStream fs = new FileStream(osPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 			{
 				byte[] data = new byte[maxBytes >= 0 && maxBytes < fs.Length ? maxBytes : fs.Length];
-				int read = 0, n;
-				while (read < data.Length && (n = fs.Read(data, read, data.Length - read)) > 0)
-					read += n;
+				ReadFully(fs, data);
 				return data;
 			}
+		}
+
+		/// <summary>
+		/// Fills the buffer from the stream's position as far as the stream goes; returns the bytes read.
+		/// </summary>
+		internal static int ReadFully(Stream stream, byte[] data)
+		{
+			int read = 0, n;
+			while (read < data.Length && (n = stream.Read(data, read, data.Length - read)) > 0)
+				read += n;
+			return read;
 		}
 
 		static void Store(string name, byte[] data)
@@ -183,9 +192,7 @@ namespace GALRALIX.X2Core.X2FD
 		{
 			long pos = stream.Position;
 			byte[] head = new byte[3];
-			int read = 0, n;
-			while (read < head.Length && (n = stream.Read(head, read, head.Length - read)) > 0)
-				read += n;
+			int read = ReadFully(stream, head);
 			stream.Position = pos;
 			return Detect(head, read);
 		}
@@ -335,9 +342,7 @@ namespace GALRALIX.X2Core.X2FD
 		public void ReadToEnd(out byte[] data)
 		{
 			data = new byte[Length - Position];
-			int read = 0, n;
-			while (read < data.Length && (n = Read(data, read, data.Length - read)) > 0)
-				read += n;
+			ReadFully(this, data);
 		}
 
 		protected override void Dispose(bool disposing)

@@ -141,13 +141,9 @@ namespace GALRALIX.X3E.InternetUpdate
 
 		void Install()
 		{
-			bool any = false;
 			foreach (ListViewItem item in m_plugins.CheckedItems)
-			{
 				m_manager.AddComponentForDownload((ComponentInfo)item.Tag);
-				any = true;
-			}
-			if (any) m_manager.StartUpdate();
+			if (m_plugins.CheckedItems.Count > 0) m_manager.StartUpdate();
 		}
 
 		void IX3EditorPlugin.OnInstanceCreated(IX3Editor editor, CreateReason reason)

@@ -85,10 +85,7 @@ namespace GALRALIX.SOLVETOR
 
 		public void Resume()
 		{
-			if (!disposed)
-			{
-				m_timer.Start();
-			}
+			m_timer.Start();
 		}
 
 		PresentParameters GetPresentParameters()
@@ -144,10 +141,6 @@ namespace GALRALIX.SOLVETOR
 
 		public virtual void Dispose()
 		{
-			if (disposed)
-			{
-				return;
-			}
 			disposed = true;
 			m_timer.Dispose();
 			surface.Resize -= OnSurfaceResize;

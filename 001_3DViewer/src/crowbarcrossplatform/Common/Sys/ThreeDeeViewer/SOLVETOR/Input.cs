@@ -18,7 +18,6 @@ namespace GALRALIX.SOLVETOR
 		public class Mouse
 		{
 			Control m_control;
-			bool m_acquired;
 
 			public Vector2 position;
 			public MouseButtons buttons;
@@ -31,11 +30,6 @@ namespace GALRALIX.SOLVETOR
 
 			public void Acquire(AcquireMode mode, CooperativeLevel level)
 			{
-				if (m_acquired)
-				{
-					return;
-				}
-				m_acquired = true;
 				m_control.MouseMove += OnMouse;
 				m_control.MouseDown += OnMouseDown;
 				m_control.MouseUp += OnMouse;
@@ -48,7 +42,6 @@ namespace GALRALIX.SOLVETOR
 				m_control.MouseDown -= OnMouseDown;
 				m_control.MouseUp -= OnMouse;
 				m_control.MouseWheel -= OnMouse;
-				m_acquired = false;
 			}
 
 			void OnMouseDown(object sender, MouseEventArgs e)
