@@ -47,11 +47,7 @@ namespace GALRALIX.X2Core.X2FD
 				return cat;
 			}
 
-			byte[] data = System.IO.File.ReadAllBytes(cat.m_catPath);
-			for (int i = 0; i < data.Length; i++)
-				data[i] ^= (byte)(CAT_KEY + i);
-
-			string[] lines = s_encoding.GetString(data).Split('\n');
+			string[] lines = s_encoding.GetString(Xor(System.IO.File.ReadAllBytes(cat.m_catPath), CAT_KEY, 1)).Split('\n');
 			cat.m_datName = lines[0].TrimEnd('\r');
 			cat.m_datPath = Path.ToOsPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(cat.m_catPath), cat.m_datName));
 			long offset = 0;
@@ -118,7 +114,7 @@ namespace GALRALIX.X2Core.X2FD
 				dat.Position = e.offset;
 				File.ReadFully(dat, data);
 			}
-			Xor(data);
+			Xor(data, DAT_KEY, 0);
 			return data;
 		}
 
@@ -142,7 +138,7 @@ namespace GALRALIX.X2Core.X2FD
 			using (FileStream dat = new FileStream(m_datPath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read))
 			{
 				dat.Position = e.offset;
-				dat.Write(Xor((byte[])data.Clone()), 0, data.Length);
+				dat.Write(Xor((byte[])data.Clone(), DAT_KEY, 0), 0, data.Length);
 				dat.SetLength(dat.Position);
 			}
 			m_entries.Add(e);
@@ -184,7 +180,7 @@ namespace GALRALIX.X2Core.X2FD
 							m_entries.Remove(e);
 							continue;
 						}
-						dst.Write(Xor((byte[])data.Clone()), 0, data.Length);
+						dst.Write(Xor((byte[])data.Clone(), DAT_KEY, 0), 0, data.Length);
 						e.size = data.Length;
 					}
 					else
@@ -213,16 +209,16 @@ namespace GALRALIX.X2Core.X2FD
 			foreach (Entry e in m_entries)
 				text.Append(e.fileName).Append(' ').Append(e.size.ToString(CultureInfo.InvariantCulture)).Append('\n');
 
-			byte[] data = s_encoding.GetBytes(text.ToString());
-			for (int i = 0; i < data.Length; i++)
-				data[i] ^= (byte)(CAT_KEY + i);
-			System.IO.File.WriteAllBytes(m_catPath, data);
+			System.IO.File.WriteAllBytes(m_catPath, Xor(s_encoding.GetBytes(text.ToString()), CAT_KEY, 1));
 		}
 
-		static byte[] Xor(byte[] data)
+		/// <summary>
+		/// XORs the data in place with a key that rises by the given step per byte.
+		/// </summary>
+		static byte[] Xor(byte[] data, byte key, int rise)
 		{
 			for (int i = 0; i < data.Length; i++)
-				data[i] ^= DAT_KEY;
+				data[i] ^= (byte)(key + rise * i);
 			return data;
 		}
 	}
