@@ -147,6 +147,7 @@ public class UpdateTests : IDisposable
 		Assert.Equal(2, dialogs.Count);
 		Assert.Contains("Some of the files failed to download:\n" + DIR + "/new.txt.gz", dialogs[1]);
 		Assert.Equal("Checksum failed", ((UpdateManager.FileWithStatus)m_manager.downloads.Single(d => d.name.EndsWith(".gz")).tag).fileDataError);
+		Assert.Contains("Checksum failed: " + DIR + "/new.txt", Log());
 		Assert.False(File.Exists(InstalledFile));
 		Assert.Equal(new Version(1, 0), m_component.pluginVersion);
 	}

@@ -615,6 +615,7 @@ namespace GALRALIX.X3E.InternetUpdate
 				else
 				{
 					fi.fileDataError = "Checksum failed";
+					log.Write(null, "Checksum failed: {0}", fi.file.fileName);
 					bad = true;
 				}
 				inputStream.Close();
