@@ -35,8 +35,10 @@ namespace GALRALIX.X3E.EffectEditor
 			menu.Items.Add(pasteItem = new ToolStripMenuItem("Paste", Resources.Paste.ToImage(iconSize), delegate { PasteObject(); }) { ShortcutKeyDisplayString = "Ctrl+V" });
 			menu.Items.Add(new ToolStripSeparator());
 			menu.Items.Add(deleteItem = new ToolStripMenuItem("Delete", Resources.Delete.ToImage(iconSize), delegate { DeleteObject(); }) { ShortcutKeyDisplayString = "Del" });
-			menu.Opening += delegate
+			menu.Opening += delegate(object sender, System.ComponentModel.CancelEventArgs e)
 			{
+				if (e.Cancel = m_view == null)	// a new window holds no file: nothing to edit
+					return;
 				copyItem.Enabled = deleteItem.Enabled = selectedObject != null;
 				pasteItem.Enabled = m_view.CanPasteObject(m_editor.clipboard.GetObject());
 			};
@@ -257,6 +259,8 @@ namespace GALRALIX.X3E.EffectEditor
 
 		private void objectView_KeyDown(object sender, KeyEventArgs e)
 		{
+			if (m_view == null)
+				return;
 			if (e.KeyData == Keys.Insert)
 				NewObject();
 			else if (e.KeyData == Keys.Delete)

@@ -49,6 +49,7 @@ namespace GALRALIX.X3E.StaticPlugins
 			SettingsKey key = m_editor.settings.currentUserRoot;
 			m_text.WordWrap = key.GetIntValue("WordWrap") != 0;
 			m_text.Font = LoadFont(key) ?? Font;
+			PerformLayout(); // Mono shrinks a multiline box to one line on a font change
 		}
 
 		private void SetText(string name, string text)
@@ -97,13 +98,16 @@ namespace GALRALIX.X3E.StaticPlugins
 
 		void IX3EditorDocumentPlugin.OpenFile(string fileName)
 		{
-			SetText(fileName, File.ReadAllText(fileName, Encoding.Default));
+			using (StreamReader reader = new StreamReader(GALRALIX.X2Core.X2FD.File.Open(fileName), Encoding.Default))
+				SetText(fileName, reader.ReadToEnd());
 			m_text.ReadOnly = false;
 		}
 
 		void IX3EditorDocumentPlugin.SaveFile(string fileName, int filterIndex)
 		{
-			File.WriteAllBytes(fileName, Encoding.Default.GetBytes(m_text.Text));
+			byte[] data = Encoding.Default.GetBytes(m_text.Text);
+			using (GALRALIX.X2Core.X2FD.File file = GALRALIX.X2Core.X2FD.File.OpenConvert(fileName, GALRALIX.X2Core.X2FD.CreateDisposition.CreateAlways, GALRALIX.X2Core.X2FD.FileType.plain))
+				file.Write(data, 0, data.Length);
 			SetText(fileName, null);
 		}
 	}

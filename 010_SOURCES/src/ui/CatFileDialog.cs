@@ -627,9 +627,8 @@ namespace GALRALIX.X3E
 								return;
 							}
 						}
-
-						FileName = Path.Combine(currentDir.GetFullPath(), FileName);
 					}
+					FileName = HfsNode.Combine(currentDir.GetFullPath(), FileName);	// a name typed with its extension is in the catalog too
 				}
 
 				DialogResult = DialogResult.OK;

@@ -1048,7 +1048,7 @@ namespace GALRALIX.X3E.CatManager
             if (node is HfsFile)
             {
                 HfsFile file = (HfsFile)node;
-                string fileName = System.IO.Path.GetFileName(file.physicalName.Replace('\\', System.IO.Path.DirectorySeparatorChar));
+                string fileName = System.IO.Path.GetFileName(file.physicalName.Replace('\\', System.IO.Path.DirectorySeparatorChar).Replace("::", System.IO.Path.DirectorySeparatorChar.ToString()));	// Mono doesn't split "cat::inner" at ':'
                 d.FileName = string.IsNullOrEmpty(prefix) ? fileName : System.IO.Path.Combine(prefix, fileName);
                 FileInfoPoCO fi = file.GetFileInfo();
                 d.ModificationTime = fi.GetModificationTimeUtc();
