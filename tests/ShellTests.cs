@@ -17,6 +17,7 @@ public class ShellTestDescriptor : IX3EditorPluginDescriptor
 		registration.pluginID = "ShellTestText";
 		registration.features = PluginFeatures.Load | PluginFeatures.Save;
 		registration.supportedFiles.Add(new SupportedFileType("Test files", ".tst"));
+		registration.supportedFiles.fileNameHints.Add(@"\d+");
 	}
 
 	public IX3EditorPlugin CreatePlugin() { return new ShellTestDocument(); }
@@ -178,6 +179,8 @@ public class ShellTests
 			Assert.Equal("ShellTestText", window.OpenFile(jobs, "ShellTestText").pluginID);
 			Assert.Equal("x1", instances[0].plugin.DoCommand("x", jobs));
 			Assert.Null(MainWindow.FindPlugin("notes.xyz"));
+			Assert.Equal("ShellTestJobs", MainWindow.FindPlugin("Jobs16.tst").pluginID);	// the hint matching more of the name wins
+			Assert.Equal("ShellTestText", MainWindow.FindPlugin("440001.tst").pluginID);
 		}
 		Program.commandLine = Program.CreateCmdLineParser().Parse("x");
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -318,7 +319,7 @@ namespace GALRALIX.X3E
 		}
 
 		/// <summary>
-		/// The plugin to open a file with: one that supports its extension, best one whose file name hint matches.
+		/// The plugin to open a file with: one that supports its extension, best the one whose file name hint matches most of the name.
 		/// </summary>
 		internal static RegisteredPlugin FindPlugin(string fileName)
 		{
@@ -326,14 +327,17 @@ namespace GALRALIX.X3E
 			string extension = Path.GetExtension(name);
 			name = Path.GetFileNameWithoutExtension(name);
 			RegisteredPlugin found = null;
+			int best = 0;
 			foreach (RegisteredPlugin plugin in Program.registeredPlugins)
 			{
 				if ((plugin.features & PluginFeatures.open) == 0 || !plugin.supportedFiles.Exists(t => Array.Exists(t.supportedExtensions, x => String.Compare(x, extension, true) == 0)))
 					continue;
-				if (plugin.supportedFiles.fileNameHints.Exists(hint => Regex.IsMatch(name, hint)))
-					return plugin;
-				if (found == null)
+				int length = plugin.supportedFiles.fileNameHints.Count == 0 ? 0 : plugin.supportedFiles.fileNameHints.Max(hint => Regex.Match(name, hint).Length);
+				if (found == null || length > best)
+				{
 					found = plugin;
+					best = length;
+				}
 			}
 			return found;
 		}
