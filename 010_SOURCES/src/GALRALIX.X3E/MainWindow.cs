@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using GALRALIX.Drawing;
 using GALRALIX.IO;
+using GALRALIX.Win32;
 using GALRALIX.X3E.Forms;
 using GALRALIX.X3E.UI;
 
@@ -145,9 +146,40 @@ namespace GALRALIX.X3E
 				if (session.activeTab >= 0 && session.activeTab < m_tabs.TabCount)
 					m_tabs.SelectedIndex = session.activeTab;
 			}
-			ReceivedCommandLineSwitch pluginSwitch = Program.commandLine.switches["plugin"];
-			foreach (string file in Program.commandLine.arguments)
+			OpenFiles(Program.commandLine);
+		}
+
+		private void OpenFiles(ReceivedCommandLineArguments commandLine)
+		{
+			ReceivedCommandLineSwitch pluginSwitch = commandLine.switches["plugin"];
+			foreach (string file in commandLine.arguments)
 				OpenFile(file, pluginSwitch != null ? pluginSwitch.value : null);
+		}
+
+		// the message another instance sends with its command line in a global atom (Program.TryDispatchViaAlreadyRunningInstance)
+		private static readonly int s_dispatchMessage = RegisterDispatchMessage();
+
+		private static int RegisterDispatchMessage()
+		{
+			try
+			{
+				return Window.RegisterMessage("x3 editor 2 dispatch msg");
+			}
+			catch (Exception)
+			{
+				return 0;	// no user32 under Mono: no other instance can send it either
+			}
+		}
+
+		protected override void WndProc(ref Message m)
+		{
+			if (s_dispatchMessage != 0 && m.Msg == s_dispatchMessage)
+			{
+				OpenFiles(Program.CreateCmdLineParser().Parse(new Atom((short)m.LParam, true).GetName()));
+				m.Result = (IntPtr)1;
+				return;
+			}
+			base.WndProc(ref m);
 		}
 
 		protected override void OnFormClosing(FormClosingEventArgs e)
