@@ -56,7 +56,11 @@ public class ShellTestDocument : UserControl, IX3EditorDocumentPlugin
 
 	public void OpenFile(string fileName)
 	{
-		File.ReadAllText(fileName);
+		string text = File.ReadAllText(fileName);
+		if (text == "not for " + editor.plugin.pluginID)
+			throw new DocumentNotSupportedException("not mine");
+		if (text == "version")
+			throw new DocumentVersionNotSupportedException("version 99 is not supported");
 		opened = fileName;
 		editor.tabName = Path.GetFileName(fileName);
 	}
@@ -178,11 +182,31 @@ public class ShellTests
 			Assert.Equal("other.tst", tabs.SelectedTab.Text);
 			Assert.Equal("ShellTestText", window.OpenFile(jobs, "ShellTestText").pluginID);
 			Assert.Equal("x1", instances[0].plugin.DoCommand("x", jobs));
-			Assert.Null(MainWindow.FindPlugin("notes.xyz"));
-			Assert.Equal("ShellTestJobs", MainWindow.FindPlugin("Jobs16.tst").pluginID);	// the hint matching more of the name wins
-			Assert.Equal("ShellTestText", MainWindow.FindPlugin("440001.tst").pluginID);
+			Assert.Empty(MainWindow.FindPlugins("notes.xyz"));
+			Assert.Equal("ShellTestJobs", MainWindow.FindPlugins("Jobs16.tst")[0].pluginID);	// the hint matching more of the name wins
+			Assert.Equal("ShellTestText", MainWindow.FindPlugins("440001.tst")[0].pluginID);
 		}
 		Program.commandLine = Program.CreateCmdLineParser().Parse("x");
+	}
+
+	[Fact]
+	public void FileRefusedAsNotSupportedOpensInTheNextPlugin()
+	{
+		string refused = Path.Combine(s_dir, "Jobs1.tst"), version = Path.Combine(s_dir, "Jobs2.tst");
+		File.WriteAllText(refused, "not for ShellTestJobs");
+		File.WriteAllText(version, "version");
+		Program.settings.sessions.activeSession = null;
+		using (MainWindow window = new MainWindow())
+		{
+			window.Show();
+			Application.DoEvents();
+			Func<int> asked = Answer(DialogResult.OK);
+			Assert.Equal("ShellTestText", window.OpenFile(refused, null).pluginID);
+			Assert.Equal(0, asked());
+			Assert.Null(window.OpenFile(version, null));	// a version error is shown, not handed on
+			Assert.Equal(1, asked());
+			Assert.Single(window.Controls.OfType<TabControl>().Single().TabPages);
+		}
 	}
 
 	[Fact]

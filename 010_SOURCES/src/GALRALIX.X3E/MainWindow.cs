@@ -351,27 +351,15 @@ namespace GALRALIX.X3E
 		}
 
 		/// <summary>
-		/// The plugin to open a file with: one that supports its extension, best the one whose file name hint matches most of the name.
+		/// The plugins to open a file with: those that support its extension, best first the one whose file name hint matches most of the name.
 		/// </summary>
-		internal static RegisteredPlugin FindPlugin(string fileName)
+		internal static List<RegisteredPlugin> FindPlugins(string fileName)
 		{
 			string name = fileName.Substring(fileName.LastIndexOfAny(new char[] { '\\', '/', ':' }) + 1);
 			string extension = Path.GetExtension(name);
 			name = Path.GetFileNameWithoutExtension(name);
-			RegisteredPlugin found = null;
-			int best = 0;
-			foreach (RegisteredPlugin plugin in Program.registeredPlugins)
-			{
-				if ((plugin.features & PluginFeatures.open) == 0 || !plugin.supportedFiles.Exists(t => Array.Exists(t.supportedExtensions, x => String.Compare(x, extension, true) == 0)))
-					continue;
-				int length = plugin.supportedFiles.fileNameHints.Count == 0 ? 0 : plugin.supportedFiles.fileNameHints.Max(hint => Regex.Match(name, hint).Length);
-				if (found == null || length > best)
-				{
-					found = plugin;
-					best = length;
-				}
-			}
-			return found;
+			return Program.registeredPlugins.Where(plugin => (plugin.features & PluginFeatures.open) != 0 && plugin.supportedFiles.Exists(t => Array.Exists(t.supportedExtensions, x => String.Compare(x, extension, true) == 0)))
+				.OrderByDescending(plugin => plugin.supportedFiles.fileNameHints.Count == 0 ? 0 : plugin.supportedFiles.fileNameHints.Max(hint => Regex.Match(name, hint).Length)).ToList();
 		}
 
 		#region IPluginContainer Members
@@ -448,25 +436,33 @@ namespace GALRALIX.X3E
 
 		public PrivatePluginInstance OpenFile(string fileName, string pluginID)
 		{
-			RegisteredPlugin plugin = pluginID != null ? Program.registeredPlugins[pluginID] : FindPlugin(fileName);
-			if (plugin == null)
+			List<RegisteredPlugin> plugins = pluginID != null ? new List<RegisteredPlugin> { Program.registeredPlugins[pluginID] } : FindPlugins(fileName);
+			if (plugins.Count == 0 || plugins[0] == null)
 			{
 				MessageBox.Show(this, String.Format("There is no plugin to open {0}.", fileName), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return null;
 			}
-			PrivatePluginInstance instance = CreateInstance(plugin.pluginID, CreateReason.openFile);
-			try
+			Exception error = null;
+			foreach (RegisteredPlugin plugin in plugins)
 			{
-				((IX3EditorDocumentPlugin)instance.control).OpenFile(fileName);
-				instance.SetOpenedFile(fileName, true);
-				return instance;
+				PrivatePluginInstance instance = CreateInstance(plugin.pluginID, CreateReason.openFile);
+				try
+				{
+					((IX3EditorDocumentPlugin)instance.control).OpenFile(fileName);
+					instance.SetOpenedFile(fileName, true);
+					return instance;
+				}
+				catch (Exception ex)
+				{
+					CloseInstance(instance, false);
+					error = error ?? ex;
+					// a plugin that says the file is not its own hands it on to the next one
+					if (!(ex is DocumentNotSupportedException) || ex is DocumentVersionNotSupportedException)
+						break;
+				}
 			}
-			catch (Exception ex)
-			{
-				MessageBox.Show(this, String.Format("Error opening file {0}:\n\n{1}", fileName, ex.Message), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
-				CloseInstance(instance, false);
-				return null;
-			}
+			MessageBox.Show(this, String.Format("Error opening file {0}:\n\n{1}", fileName, error.Message), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+			return null;
 		}
 
 		public void Activate(PrivatePluginInstance pluginInstance)

@@ -84,6 +84,7 @@ namespace GALRALIX.X3E.Config.Pages
 			m_language.SelectedValue = profile.langCode;
 			if (m_language.SelectedIndex < 0)
 				m_language.Text = profile.langCode.ToString();
+			m_language.Select(0, 0);	// Mono scrolls a text set before the page is laid out out of sight
 
 			// the active mod is the game's own setting, known for the loaded profile only
 			m_mod.Items.Clear();
@@ -112,7 +113,9 @@ namespace GALRALIX.X3E.Config.Pages
 			profile.path = m_path.Text;
 			if (m_version.SelectedIndex >= 0)
 				profile.version = VERSIONS[m_version.SelectedIndex];
-			profile.langCode = m_language.SelectedIndex >= 0 ? (int)m_language.SelectedValue : Conversion.atoi(m_language.Text);
+			// by the shown name: Mono's drop-down, closed with Esc, forgets the selected index but keeps the text
+			int language = m_language.FindStringExact(m_language.Text);
+			profile.langCode = language >= 0 ? ((LanguageCode)m_language.Items[language]).code : Conversion.atoi(m_language.Text);
 
 		}
 
