@@ -269,6 +269,12 @@ public class CatManagerTests
 		Assert.Equal(new[] { "readme.txt", "TShips.pck" }, Entries(target).OrderBy(n => n));
 		Assert.Equal(FileType.pck, X2File.GetCompression(target + "::TShips.pck"));
 		Assert.Equal("22;ships", Text(target + "::TShips.pck"));
+
+		// pasted again over the same names ("Yes to all"): each file keeps its one row in the list
+		destination.PasteFromClipboard();
+		WhileOpen(f => { if (f is OverwriteFileDialog) Find<Button>(f).Parent.Controls.OfType<Button>().Single(x => x.Text == "Yes to all").PerformClick(); },
+			() => Application.OpenForms.OfType<ProgressDialog>().Any() || Application.OpenForms.OfType<OverwriteFileDialog>().Any());
+		Assert.Equal(new[] { "readme.txt", "TShips.pck" }, Find<FileView>(destination).Items.Select(i => ((FileView.FileItem)i.Tag).node.name));
 	}
 
 	[Fact]

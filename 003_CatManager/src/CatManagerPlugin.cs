@@ -217,6 +217,8 @@ namespace GALRALIX.X3E.CatManager
 
 		void IX3EditorPlugin.OnVisibilityChanged(bool visible)
 		{
+			if(visible)
+				m_catMan.SelectNextControl(null, true, true, true, false); // the file list gets the keys (Ctrl+C, Ctrl+V), not the tab strip
 		}
 
 		void IX3EditorPlugin.OnClosing()

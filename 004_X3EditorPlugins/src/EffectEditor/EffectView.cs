@@ -71,7 +71,7 @@ namespace GALRALIX.X3E.EffectEditor
 		ObjectList IPlugin.Open(string fileName)
 		{
 			m_effects = new EffectLoader().Load(fileName);
-			return ObjectList.Create(ObjectList.Flags.none, m_effects.ConvertAll<object>(e => e));
+			return ObjectList.Create(ObjectList.Flags.autoIndex, m_effects.ConvertAll<object>(e => e));
 		}
 
 		void IPlugin.SaveFile(File file)

@@ -202,6 +202,8 @@ namespace GALRALIX.X2Core.HFS
 
 			string physicalName = Combine(GetFullPath(), name);
 			file = X2FD.File.OpenConvert(physicalName, X2FD.CreateDisposition.CreateAlways, srcType, dstType);
+			if (node is HfsFile && string.Equals(((HfsFile)node).physicalName, physicalName, StringComparison.OrdinalIgnoreCase))
+				return (HfsFile)node; // overwritten in place: the views keep showing this node
 			if (node != null)
 				m_nodes.Remove(node);
 			HfsFile result = new HfsFile(name, physicalName);
