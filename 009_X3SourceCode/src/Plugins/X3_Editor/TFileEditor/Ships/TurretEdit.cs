@@ -47,7 +47,7 @@ namespace GALRALIX.X3E.TFileEditor.Ships
 			m_cockpit.Text = turret.cockpitIndex >= 0 && turret.cockpitIndex < m_cockpit.Items.Count ? (string)m_cockpit.Items[turret.cockpitIndex] : turret.cockpitIndex.ToString();
 			m_model.Text = turret.modelFile;
 			m_node.Value = turret.sceneNodeIndex;
-			m_position.Enabled = m_cockpit.Enabled = ship.turrets.IndexOf(turret) != 0; // the file holds no position or cockpit for the first turret
+			m_position.Enabled = m_cockpit.Enabled = (ship.turrets.Contains(turret) ? ship.turrets.IndexOf(turret) : ship.turrets.Count) != 0; // the file holds no position or cockpit for the first turret (a new one is added last)
 			return ShowDialog(owner);
 		}
 
