@@ -88,7 +88,8 @@ namespace GALRALIX.X3E.TDebugger
 			m_tree.Nodes.Clear();
 			m_template = null;
 			m_result = new FileLoader.Result();
-			ShowMessage(null);
+			if (m_templates.Items.Count > 0)
+				ShowMessage(null);	// else FillTemplates told that there are none
 			if (m_fileName == null || m_templates.SelectedItem == null)
 			{
 				if (m_fileName != null && m_templates.Items.Count > 0)

@@ -284,7 +284,8 @@ namespace GALRALIX.X3E
 			((Control)instance.control).Dispose();
 			instance.tab.Dispose();
 			instance.OnClosed();
-			UpdateTools();
+			if (instance.pluginID == ConfigurationWindow.PLUGIN_ID)
+				UpdateTools();	// custom tools are edited there
 			return true;
 		}
 

@@ -269,8 +269,8 @@ namespace GALRALIX.X2Core.HFS
 
 		/// <summary>
 		/// Adds a file by its virtual path, creating the directories on the way. The file overlays the file of the
-		/// same name, or of the same name with or without ".pck" in place of the extension (the game's compressed
-		/// form of a file).
+		/// same name, and in the game's file system also the one with or without ".pck" in place of the extension
+		/// (the game's compressed form of a file); a single catalog lists both.
 		/// </summary>
 		internal HfsFile AddFile(string virtualPath, string physicalName)
 		{
@@ -288,7 +288,7 @@ namespace GALRALIX.X2Core.HFS
 			HfsNode old = dir.GetChild(name);
 			if (old is HfsFile)
 				dir.m_nodes.Remove(old);
-			if (System.IO.Path.HasExtension(name))
+			if (this is MergedHfs && System.IO.Path.HasExtension(name))
 			{
 				// names starting with "stem." stand together in name order
 				string stem = System.IO.Path.GetFileNameWithoutExtension(name) + ".";
