@@ -14,7 +14,7 @@ namespace SlimDX.Direct3D9
 	public enum PrimitiveType { LineList = 2 }
 	[Flags] public enum ClearFlags { Target = 1, ZBuffer = 2 }
 	[Flags] public enum VertexFormat { Position = 0x002, Normal = 0x010, Diffuse = 0x040, Texture1 = 0x100 }
-	[Flags] public enum MeshFlags { Managed = 0x220 }
+	[Flags] public enum MeshFlags { Use32Bit = 0x001, Managed = 0x220 }
 	public enum DeclarationType : byte { Float2 = 1, Float3 = 2, Unused = 17 }
 	public enum DeclarationMethod : byte { Default = 0 }
 	public enum DeclarationUsage : byte { Position = 0, Normal = 3, TextureCoordinate = 5 }

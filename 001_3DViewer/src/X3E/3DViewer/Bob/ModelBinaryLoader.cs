@@ -243,7 +243,7 @@ namespace GALRALIX.X3E.ThreeDeeViewer.Graphics
 				indices[i] = i;
 			}
 			lod.verts = new Model.Vertices(verts.Count);
-			lod.mesh = new Mesh(device, subsets.Count, verts.Count, MeshFlags.Managed, Model.Vertex.declaration);
+			lod.mesh = new Mesh(device, subsets.Count, verts.Count, MeshFlags.Managed | MeshFlags.Use32Bit, Model.Vertex.declaration);
 			lod.mesh.SetVertexData(verts.ToArray());
 			lod.mesh.SetIndexData(indices);
 			lod.mesh.SetAttributeData(subsets.ToArray());
