@@ -311,6 +311,11 @@ namespace SlimDX
 			Blue = blue;
 		}
 
+		public int ToArgb()
+		{
+			return (int)(Alpha * 255) << 24 | (int)(Red * 255) << 16 | (int)(Green * 255) << 8 | (int)(Blue * 255);
+		}
+
 		public static implicit operator Color4(System.Drawing.Color c)
 		{
 			return new Color4(c.A / 255f, c.R / 255f, c.G / 255f, c.B / 255f);

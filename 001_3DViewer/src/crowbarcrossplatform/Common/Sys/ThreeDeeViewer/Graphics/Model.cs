@@ -27,11 +27,11 @@ namespace GALRALIX.X3E.ThreeDeeViewer.Graphics
 		public struct PositionColored
 		{
 			public Vector3 position;
-			public Color4 color;
+			public int color;	// Diffuse is a packed 32-bit colour
 			public PositionColored(float x, float y, float z, Color4 c)
 			{
 				position = new Vector3(x, y, z);
-				color = c;
+				color = c.ToArgb();
 			}
 			public static VertexFormat format {
 				get { return VertexFormat.Position | VertexFormat.Diffuse; }
