@@ -150,7 +150,7 @@ namespace GALRALIX.X3E.ThreeDeeViewer
 
 		public Scene Add(Scene s)
 		{
-			m_loadedObjects.Add("", s);
+			m_loadedObjects.Add(s, s);
 			return s;
 		}
 
