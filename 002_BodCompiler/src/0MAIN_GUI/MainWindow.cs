@@ -260,6 +260,8 @@ namespace GALRALIX.X3E.BodCompiler
         private void UpdateFileStatus(ConvertedFile file)
         {
             int index = fileView.Items.IndexOf(file);
+            if (index < 0)
+                return; // removed from the list meanwhile
             fileView.Items.Update(file);
             fileView.Items[index].EnsureVisible();
         }
