@@ -365,14 +365,14 @@ namespace GALRALIX.X3E.CatManager
             {
                 index = 0;
             }
-            foreach (HfsNode node in directory)
+            for (; index < directory.count; index++)
             {
+                HfsNode node = directory[index];
                 if (node.name.ToLower().StartsWith(e.Text.ToLower()))
                 {
                     e.Index = HfsIndexToLvIndex(index);
                     break;
                 }
-                index++;
             }
         }
 
