@@ -15,9 +15,12 @@ namespace GALRALIX.X3E.CatManager.ModMan
         {
             if (disposing)
             {
-                m_catMan.editor.GameDataChanged -= OnGameDataChanged;
-                m_catMan.catalogCreated -= OnCatalogCreated;
-                m_catMan.catalogDeleted -= OnCatalogDeleted;
+                if (m_catMan != null)
+                {
+                    m_catMan.editor.GameDataChanged -= OnGameDataChanged;
+                    m_catMan.catalogCreated -= OnCatalogCreated;
+                    m_catMan.catalogDeleted -= OnCatalogDeleted;
+                }
 
                 if (components != null)
                 {
