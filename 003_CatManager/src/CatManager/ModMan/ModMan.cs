@@ -145,7 +145,8 @@ namespace GALRALIX.X3E.CatManager.ModMan
                 return;
 
             string newExtractorBaseFileName = Path.Combine(m_catMan.editor.settings.modDirectory, checker.value);
-            newExtractorBaseFileName = Path.ChangeExtension(newExtractorBaseFileName, ".cat");
+            if (String.Compare(Path.GetExtension(newExtractorBaseFileName), ".cat", true) != 0)
+                newExtractorBaseFileName += ".cat";
 
             // Create the mod directory if it doesn't exist
             try
