@@ -127,7 +127,7 @@ namespace GALRALIX.X3E.CatManager
 				offset += Columns[i].Width;
 
 			var rc = GetItemRect(item);
-			rc.X = offset;
+			rc.X += offset;
 			rc.Width = Columns[subItem].Width;
 
 			return rc;
