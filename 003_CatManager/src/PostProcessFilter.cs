@@ -97,8 +97,10 @@ namespace GALRALIX.X3E.CatManager
 		void CreateBC()
 		{
 			m_bc = m_editor.CreatePlugin("BodCompiler");
-			m_bc.Closed += OnBCClosed;
 			m_bcCreated = true;
+			if(m_bc == null)
+				return;
+			m_bc.Closed += OnBCClosed;
 			m_editor.Activate();
 
 			try
