@@ -94,7 +94,7 @@ namespace GALRALIX.X3E.CatManager
 				if(value < 0)
 					throw new ArgumentOutOfRangeException("Value must be >= 0.");
 				m_maximum = value;
-				Value = Value;	// Refresh the value
+				Value = Math.Min(Value, value);	// Refresh the value
 			}
 		}
 
