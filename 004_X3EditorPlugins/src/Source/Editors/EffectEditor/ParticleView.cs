@@ -309,7 +309,7 @@ namespace GALRALIX.X3E.EffectEditor {
 		}
 
 		private void chkFlag2d_CheckedChanged(object sender, EventArgs e) {
-			if(m_init) {
+			if(m_init || selectedEmitter == null) {
 				return;
 			}
 
@@ -324,7 +324,7 @@ namespace GALRALIX.X3E.EffectEditor {
 		}
 
 		private void chkFlagTrail_CheckedChanged(object sender, EventArgs e) {
-			if(m_init) {
+			if(m_init || selectedEmitter == null) {
 				return;
 			}
 
