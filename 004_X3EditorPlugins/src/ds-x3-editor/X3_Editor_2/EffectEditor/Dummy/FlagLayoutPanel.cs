@@ -64,7 +64,7 @@ namespace GALRALIX.X3E.EffectEditor.Dummy
             int colCount = 1;
             do
             {
-                int occH = (Controls.Count / colCount) * ctrlSize.Height;
+                int occH = ((Controls.Count + colCount - 1) / colCount) * ctrlSize.Height;
                 int occW = colCount * ctrlSize.Width;
                 float ratio = (float)occH / occW;
 
@@ -73,7 +73,7 @@ namespace GALRALIX.X3E.EffectEditor.Dummy
             } while (colCount < Controls.Count);
 
             avail.Width = colCount * ctrlSize.Width;
-            avail.Height = (Controls.Count / colCount) * ctrlSize.Height;
+            avail.Height = ((Controls.Count + colCount - 1) / colCount) * ctrlSize.Height;
 
             Size = avail;
             MyLayout();
