@@ -65,7 +65,7 @@ public class EffectEditorTests
 		"0;2;EDF_NODRIFT|EDF_NOROTATE;0;1.5; // Explosion\n" +
 		"  EEDF_FADEOUT|EEDF_LIGHT;I3DF_2D; // idx 0\n    body1;10.0;20.0;500;0.5;0;0;5;0;1;0.5;0;\n" +
 		"  EEDF_PROPAGATE;0;\n    3;1;2;10;20;100;50;0.5;0;\n" +
-		"1;1;0;0;1.0; // Glow\n  0;0;\n    body2;1;1;100;0;1.5;-2.25;0;0;0;0;0;\n";
+		"1;1;0;0;1.0; // Glow\n  0;0;\n    body2;1;1;100;0;1.5;-2.25;0;0;0;0;0;\n// end\n\n";
 
 	[Fact]
 	public void EffectsRoundTrip()

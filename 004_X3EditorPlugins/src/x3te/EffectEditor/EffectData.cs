@@ -302,7 +302,10 @@ namespace GALRALIX.X3E.EffectEditor
 				throw new DocumentVersionNotSupportedException("Unsupported file version. Expected 1, got " + effectList.version);
 
 			while (!eof)
+			{
 				effectList.Add(LoadEffect());
+				SkipComments();
+			}
 
 			return (effectList);
 		}
