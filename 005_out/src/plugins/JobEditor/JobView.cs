@@ -92,6 +92,7 @@ namespace GALRALIX.X3E.JobEditor
 
 		private void CreateShipTypeDynamicControls()
 		{
+			flowLayoutNameFlags.Controls.Clear();
 			flowLayoutNameFlags.Controls.AddRange( CreateCheckboxesFromStrings(
 				new string[] { "Race", "Corporation", "Ship type", "Variant" },
 				new EventHandler( NameFlags_CheckedChanged )
@@ -108,6 +109,7 @@ namespace GALRALIX.X3E.JobEditor
 
 			// order is important
 			JobRace jobRaces = new JobRace( m_editor.stringResources );
+			flowLayoutManufacturer.Controls.Clear();
 			flowLayoutManufacturer.Controls.AddRange( CreateCheckboxesFromStrings(
 				CreateStringsFromXStringRange( jobRaces ),
 				new EventHandler( Manufacturer_CheckedChanged )
@@ -124,6 +126,7 @@ namespace GALRALIX.X3E.JobEditor
 			) );
 
 			// order is important
+			flowLayoutOwnerRace.Controls.Clear();
 			flowLayoutOwnerRace.Controls.AddRange( CreateCheckboxesFromStrings(
 				CreateStringsFromXStringRange( jobRaces ),
 				new EventHandler( OwnerRace_CheckedChanged )
@@ -177,6 +180,7 @@ namespace GALRALIX.X3E.JobEditor
 			List<string> allowedNames = GetTObjectNames( allowedWeapons, TObjectType.Energy );
 			string[] extraNames = new string[] { "SS_SH_FIGHTDRONE" };
 			allowedNames.AddRange( GetTObjectNames( extraNames, TObjectType.Ship ) );
+			flowLayoutAllowedWeapons.Controls.Clear();
 			flowLayoutAllowedWeapons.Controls.AddRange( CreateCheckboxesFromStrings(
 				allowedNames,
 				new EventHandler( AllowedWeapons_CheckedChanged )
@@ -199,6 +203,7 @@ namespace GALRALIX.X3E.JobEditor
 				};
 			}
 			allowedNames = GetTObjectNames( forbiddenWeapons, TObjectType.Energy );
+			flowLayoutForbiddenWeapons.Controls.Clear();
 			flowLayoutForbiddenWeapons.Controls.AddRange( CreateCheckboxesFromStrings(
 				allowedNames,
 				new EventHandler( ForbiddenWeapons_CheckedChanged )
@@ -207,6 +212,7 @@ namespace GALRALIX.X3E.JobEditor
 
 		private void CreatePlacementDynamicControls()
 		{
+			flowLayoutSectorCreationFlags.Controls.Clear();
 			flowLayoutSectorCreationFlags.Controls.AddRange( CreateCheckboxesFromStrings(
 				new string[] {
 					"Create in shipyard", "Create in gate", "Create inside sector", "Create outside sector", "Create Null"
