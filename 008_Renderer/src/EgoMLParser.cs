@@ -336,7 +336,7 @@ namespace GALRALIX.X3E.TextResourceEditor
 
 				// parse value
 				string sVal = tag.attributes.Substring(last + 1, i - last).Trim();
-				if (sVal.Length > 0 && sVal[0] == '\'')
+				if (sVal.Length > 1 && sVal[0] == '\'')
 					sVal = sVal.Substring(1, sVal.Length - 2);
 				a.value = sVal;
 
