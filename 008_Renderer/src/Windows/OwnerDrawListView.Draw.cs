@@ -495,6 +495,8 @@ namespace GALRALIX.UI
 			
 			if(item == FocusedItem)
 				FocusedItem = GetRelativeItem(item, -1);
+			
+			Invalidate();
 		}
 
 		internal void OnItemSelectionChanged(Item item)
