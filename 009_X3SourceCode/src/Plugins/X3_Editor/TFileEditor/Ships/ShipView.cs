@@ -1612,8 +1612,11 @@ namespace GALRALIX.X3E.TFileEditor.Ships
 			
 			// setting special
 			// Unable to add/delete turrets in addition to this
-			if(selectedShip.turrets.Count > 0)
+			if(selectedShip.turrets.Count > 0 && selectedShip.turrets[0].special != chkSpecialTurret.Checked)
+			{
 				selectedShip.turrets[0].special = chkSpecialTurret.Checked;
+				m_container.dirty = true;
+			}
 
 			// update turrets
 			LoadTurrets(true);
