@@ -580,7 +580,7 @@ namespace GALRALIX.X3E.TFileEditor
 		public void  ShowDescriptionIfAvail()
 		{
 			int  index = 0;
-			if (!m_object.name.isEmpty)
+			if (m_object != null && !m_object.name.isEmpty)
 				index = m_object.name.id + 1;
 			GALRALIX.X2Core.StringResources.String  s = m_container.editor.stringResources.GetString(17, index);
 
