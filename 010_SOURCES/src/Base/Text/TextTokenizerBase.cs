@@ -106,7 +106,7 @@ namespace GALRALIX.Text {
     }
 
     public void Close() {
-      if (m_closeReader) {
+      if (m_closeReader && m_reader != null) {
         m_reader.Close();
       }
       m_reader = null;
