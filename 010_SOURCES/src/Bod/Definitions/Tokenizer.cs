@@ -189,8 +189,8 @@ namespace GALRALIX.X2Core.Text
       }
       
       if (flush && pos.X > m_old || str == BodTokenType.textString) {
-      	Add(pos.Y, m_old + 1, m_inString ? BodTokenType.unclosedString : str, currentLine.Substring(m_old, pos.X - m_old));
-      	m_inString = false;
+      	Add(pos.Y, m_old + 1, m_inString && ch != '"' ? BodTokenType.unclosedString : str, currentLine.Substring(m_old, pos.X - m_old));
+      	if (ch != '"') m_inString = false;
       }
       
       if (token != (BodTokenType)(-1)) {
