@@ -18,7 +18,8 @@ namespace GALRALIX.Collections
 
         public int GetHashCode(T obj)
         {
-            return obj.GetHashCode();
+            // An IComparer gives no hash, so equal items must share one value.
+            return 0;
         }
     }
 }
