@@ -160,6 +160,29 @@ public class UpdateTests : IDisposable
 		Assert.Empty(RunUpdate(d => DialogResult.No));
 		Assert.Contains("Test component: All URLs exausted without success - skipping.", Log());
 		Assert.False(File.Exists(InstalledFile));
+
+		// a server that closes the connection in the middle of its header is given up, not waited for
+		TcpListener closing = new TcpListener(IPAddress.Loopback, 0);
+		closing.Start();
+		new Thread(() =>
+		{
+			try
+			{
+				while (true)
+					using (Socket s = closing.AcceptSocket())
+					{
+						s.Receive(new byte[4096]);
+						s.Send(System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\n"));
+					}
+			}
+			catch (SocketException) { }
+		}) { IsBackground = true }.Start();
+		SetServer("http://127.0.0.1:" + ((IPEndPoint)closing.LocalEndpoint).Port + "/");
+		System.Threading.Tasks.Task<List<string>> run = System.Threading.Tasks.Task.Run(() => RunUpdate(d => DialogResult.No));
+		Assert.True(run.Wait(60000), "the update still waits for the closed connection");
+		Assert.Empty(run.Result);
+		closing.Stop();
+		Assert.Contains("Test component: All URLs exausted without success - skipping.", Log());
 	}
 
 	[Fact]

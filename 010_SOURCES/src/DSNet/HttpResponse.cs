@@ -69,6 +69,8 @@ namespace GALRALIX.Net
 			while (socket.Connected && contentStart == -1)
 			{
 				m_syncObject.TestAbort();
+				if (socket.Poll(0, SelectMode.SelectRead) && socket.Available == 0)
+					throw new WebException((string)null, WebExceptionStatus.ConnectionClosed);
 				bytesReceived = (socket.Available > 0) ? socket.Receive(buffer) : 0;
 				if (bytesReceived == 0) { Thread.Sleep(200); continue; }
 				totalSize += bytesReceived;
@@ -162,6 +164,7 @@ namespace GALRALIX.Net
 				if (!isChunked || !firstTime)
 				{
 					if (!socket.Connected) break;
+					if (socket.Poll(0, SelectMode.SelectRead) && socket.Available == 0) break;
 					bytesReceived = (socket.Available > 0) ? socket.Receive(buffer) : 0;
 					if (bytesReceived == 0) { Thread.Sleep(200); continue; }
 					stream.Write(buffer, 0, bytesReceived);
