@@ -97,6 +97,8 @@ namespace GALRALIX.X3E
 
 		private void UpdateTools()
 		{
+			if (m_merged[1] != null)
+				ToolStripManager.RevertMerge(m_toolbar, m_merged[1]);
 			while (m_toolbar.Items.Count > m_toolbarItems)
 				m_toolbar.Items.RemoveAt(m_toolbarItems);
 			m_toolsMenu.DropDownItems.Clear();
@@ -109,6 +111,8 @@ namespace GALRALIX.X3E
 			if (m_toolsMenu.DropDownItems.Count > 0)
 				m_toolsMenu.DropDownItems.Add(new ToolStripSeparator());
 			AddPluginItem(m_toolsMenu.DropDownItems, "&Configuration...", "Settings");
+			if (m_merged[1] != null)
+				ToolStripManager.Merge(m_merged[1], m_toolbar);
 		}
 
 		private void RunTool(Tool tool)
