@@ -644,7 +644,7 @@ namespace GALRALIX.X3E.InternetUpdate
 
 		Stream DecompressStream(Stream input)
 		{
-			GZipStream s = new GZipStream(input, CompressionMode.Decompress);
+			GZipStream s = new GZipStream(input, CompressionMode.Decompress, true);
 			Stream ms = new MemoryStream();
 			int cnt;
 			byte[] buf = new byte[1024*1024];
@@ -669,7 +669,10 @@ namespace GALRALIX.X3E.InternetUpdate
 
 		private void SaveFile(string name, Stream stream)
 		{
-			string path = Path.Combine(updateDirPath, name);
+			string path = Path.GetFullPath(Path.Combine(updateDirPath, name));
+			string root = Path.GetFullPath(updateDirPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+			if (!path.StartsWith(root, StringComparison.OrdinalIgnoreCase))
+				throw new IOException("Invalid file name: " + name);
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
 
 			byte[] buf = new byte[stream.Length];
