@@ -168,7 +168,7 @@ namespace GALRALIX.UI
         }
       	else {
       		if (filter == null || filter.Filter(value)) {
-      			Insert(index, CreateItem(value));
+      			m_items.Insert(index, CreateItem(value));
       		}
       		m_objects.Insert(index, value);
       	}
