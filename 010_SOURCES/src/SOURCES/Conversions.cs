@@ -126,7 +126,7 @@ namespace GALRALIX
                 else
                 {
                     v |= 0x20; // Convert to lowercase because A-Z is depicted by bytes from 0x41 to 0x5A and a-z from 0x61 to 0x7a.
-                    if (v >= 'a' && v <= 'f')
+                    if (Base == 16 && v >= 'a' && v <= 'f')
                     {
                         v -= 'a' - 10;
                     }
