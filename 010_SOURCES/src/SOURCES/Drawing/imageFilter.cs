@@ -18,7 +18,8 @@ namespace GALRALIX.Drawing
         /// <returns>Modified image.</returns>
         public static Bitmap Process(Image img, PixelHandler callback)
         {
-            return Process(img, img.PixelFormat, callback);
+            PixelFormat format = (img.PixelFormat & PixelFormat.Indexed) != 0 ? PixelFormat.Format32bppArgb : img.PixelFormat;
+            return Process(img, format, callback);
         }
 
         /// <summary>
