@@ -112,7 +112,7 @@ namespace GALRALIX.Net
             {
                 List<string> validMethods = new List<string>() {
                     "GET",
-                    "SET",
+                    "POST",
                     "HEAD"
                 };
 
@@ -205,7 +205,7 @@ namespace GALRALIX.Net
                                 m_asyncResponse
                             );
                     }
-                    Uri newUri = new Uri(location);
+                    Uri newUri = new Uri(url, location);
                     if (newUri == url)
                     {
                         break;
@@ -260,7 +260,7 @@ namespace GALRALIX.Net
                 m_syncObject.TestAbort();
                 Thread.Sleep(200);
             }
-            IPAddress address = Dns.EndGetHostAddresses(asyncResult)[0];
+            IPAddress address = Array.Find(Dns.EndGetHostAddresses(asyncResult), a => a.AddressFamily == AddressFamily.InterNetwork);
             IPEndPoint endPoint = new IPEndPoint(address, uri.Port);
             m_syncObject.progressHandler(RequestStatus.connecting, 0, 0);
             socket.Connect(endPoint);
@@ -334,6 +334,8 @@ namespace GALRALIX.Net
             {
                 throw new ArgumentException("Result is not from this instance.");
             }
+            if (!m_completed)
+                m_asyncFinishedEvent.WaitOne();
             if (m_asyncException != null)
                 throw m_asyncException;
 
@@ -374,7 +376,8 @@ namespace GALRALIX.Net
             }
             m_completed = true;
             m_asyncInProgress = false;
-            m_asyncCallback(this);
+            if (m_asyncCallback != null)
+                m_asyncCallback(this);
             
             if (!this.Disposed)
             {
