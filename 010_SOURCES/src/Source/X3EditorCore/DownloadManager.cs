@@ -126,10 +126,12 @@ namespace GALRALIX.X3E.InternetUpdate {
 			HttpRequest req = (HttpRequest)result.AsyncState;
 
 			FileDownload dl = null;
-			foreach(FileDownload item in m_downloads) {
-				if(ReferenceEquals(item.asyncRequest, result)) {
-					dl = item;
-					break;
+			lock (m_downloads) {
+				foreach(FileDownload item in m_downloads) {
+					if(ReferenceEquals(item.asyncRequest, result)) {
+						dl = item;
+						break;
+					}
 				}
 			}
 
