@@ -398,7 +398,7 @@ namespace GALRALIX.X3E.Tests
 			try { resp = req.EndGetResponse((IAsyncResult)sender); }
 			catch (System.Net.WebException webEx)
 			{
-				if (webEx.Status != System.Net.WebExceptionStatus.RequestCanceled)
+				if (webEx.Status != System.Net.WebExceptionStatus.RequestCanceled && download != null)
 				{
 					download.exception = webEx;
 				}
@@ -577,7 +577,7 @@ namespace GALRALIX.X3E.Tests
 			{
 				var fd = (FileDownload)e.Item.Tag;
 
-				if ((int) fd.request.requestStatus < (int) HttpRequest.RequestStatus.completed || fd.exception != null)
+				if ((int) fd.request.requestStatus < (int) HttpRequest.RequestStatus.downloadingContent || fd.exception != null)
 					return;
 
 				Rectangle rcSub = e.SubItem.Bounds;
