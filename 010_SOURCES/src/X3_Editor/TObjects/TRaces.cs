@@ -55,7 +55,7 @@ namespace GALRALIX.X3E.TObjects
         {
             get
             {
-                if (index < 0 || index >= NUM_RACES) return null;
+                if (index < 1 || index > NUM_RACES) return null;
 
                 string s = m_strings.GetString(1266, index).text;
                 return s;
