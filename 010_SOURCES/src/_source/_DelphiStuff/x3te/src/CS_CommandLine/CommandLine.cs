@@ -111,6 +111,9 @@ namespace GALRALIX.IO {
 					//long switch recognized with '--' prefix
 					if (sw.Length > 1 && sw[0] == '-' && sw[1] == '-') {
 						string longName = sw.Substring(2);
+						if (longName.Length == 0) {
+							throw CommandLineException.Create("Unknown switch '{0}'.", sw);
+						}
 						
 						//switch with '+' or '-' at the end should get assigned 'tripple' value
 						char chr = longName[longName.Length - 1];
@@ -139,7 +142,7 @@ namespace GALRALIX.IO {
 								chr = '\0';
 							}
 
-							this.AddSwitch(args, null, short_name, val, chr);
+							this.AddSwitch(args, null, short_name, (k >= sw.Length - 1) ? val : null, chr);
 						}
 					}
 
