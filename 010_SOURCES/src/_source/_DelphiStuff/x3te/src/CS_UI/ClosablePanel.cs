@@ -210,7 +210,9 @@ namespace GALRALIX.X3E.UI {
 				backBrush.Dispose();
 			}
 
-			this.backBrush = new LinearGradientBrush(this.captionRectangle, 
+			Rectangle brushRect = this.captionRectangle;
+			brushRect.Width = Math.Max(1, brushRect.Width);
+			this.backBrush = new LinearGradientBrush(brushRect, 
 				gradientStartColor, System.Drawing.SystemColors.Control, 0f);
 			this.LayoutEngine.Layout(this, null);
 			this.Invalidate();
