@@ -124,9 +124,9 @@ namespace GALRALIX.UI
 				throw new ApplicationException(string.Format("Cannot find public field or property '{0}' in {1}.", m_displayMember, type.FullName));
 			string text;
 			if (member is PropertyInfo)
-				text = ((PropertyInfo)member).GetValue(o, null).ToString();
+				text = Convert.ToString(((PropertyInfo)member).GetValue(o, null));
 			else
-				text = ((FieldInfo)member).GetValue(o).ToString();
+				text = Convert.ToString(((FieldInfo)member).GetValue(o));
 			return new ComboBoxItem(text);
 		}
 
@@ -385,6 +385,7 @@ namespace GALRALIX.UI
 
 			public void Add(ComboBoxItem item)
 			{
+				item.parent = m_parent;
 				m_items.Add(item);
 				if (m_parent.sortComparer != null)
 				{
