@@ -45,6 +45,8 @@ namespace GALRALIX.X3E.UI
         protected override void OnResize(System.EventArgs e)
         {
             CreateBrush();
+            Invalidate();
+            base.OnResize(e);
         }
 
         #region GDI Resources
@@ -83,6 +85,8 @@ namespace GALRALIX.X3E.UI
 
         protected override void OnPaintBackground(PaintEventArgs e)
         {
+            if (m_gb == null)
+                CreateBrush();
             e.Graphics.FillRectangle(m_gb, ClientRectangle);
         }
 
