@@ -205,6 +205,7 @@ namespace GALRALIX.X3E.CatManager.ModMan
 			activateToolStripMenuItem.Enabled = mod != null;
 			deleteToolStripMenuItem.Enabled = activateToolStripMenuItem.Enabled;
 			openToolStripMenuItem.Enabled = activateToolStripMenuItem.Enabled;
+			newToolStripMenuItem.Enabled = m_catMan.editor.settings.modDirectory != null;
 		}
 
 		private void modView_ItemActivate(object sender, System.EventArgs e)
