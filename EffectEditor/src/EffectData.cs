@@ -270,7 +270,7 @@ namespace GALRALIX.X3E.EffectEditor
 
 	internal class EffectLoader : LoaderBase
 	{
-		const Tokenizer.ParseFlags FLAGS = (Tokenizer.ParseFlags)39;
+		const Tokenizer.ParseFlags FLAGS = Tokenizer.ParseFlags.ParseComments | Tokenizer.ParseFlags.Default;
 
 		public EffectList Load(Stream stream)
 		{
