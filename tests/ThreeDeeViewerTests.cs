@@ -211,4 +211,14 @@ public class ThreeDeeViewerTests
 			File.Delete(path + ".bad");
 		}
 	}
+
+	[Fact]
+	public void TestWindowOpensOnItsEngineAndCloses()
+	{
+		dxWindow window = new dxWindow();
+		window.Show();
+		Application.DoEvents();
+		window.Close();
+		Assert.True(window.IsDisposed);
+	}
 }

@@ -46,7 +46,7 @@ namespace GALRALIX.X3E.ThreeDeeViewer
             //
             InitializeComponent();
 
-			m_engine = null;
+			m_engine = new X3DEngine(sceneWindow, null);
 			menuItemWireFrame.Checked = (m_engine.fillMode == SlimDX.Direct3D9.FillMode.WireFrame);
 			menuItemSolid.Checked = !menuItemWireFrame.Checked;
 			menuItemGrid.Checked = m_engine.displayGrid;
