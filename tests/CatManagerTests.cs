@@ -132,6 +132,14 @@ public class CatManagerTests
 		Assert.Equal("22;ships", System.IO.File.ReadAllText(Path.Combine(outDir, "types", "TShips.txt")));
 		Assert.Equal("plain", System.IO.File.ReadAllText(Path.Combine(outDir, "types", "readme.txt")));
 		Assert.Equal("BOB1 body", System.IO.File.ReadAllText(Path.Combine(outDir, "objects", "ship.bob")));
+
+		// a shorter rule list saved over a longer one is all that loads back
+		SettingsKey root = NewSettings().currentUserRoot;
+		MimeRenameRulesLoader.Save(root, MimeRenameRulesLoader.CreateDefault());
+		var rules = new FileOperations.MimeRenameRules();
+		rules.Add(new FileOperations.MimeRenameRecord("dds", new byte[] { 0x44, 0x44, 0x53 }));
+		MimeRenameRulesLoader.Save(root, rules);
+		Assert.Equal(new[] { "dds" }, MimeRenameRulesLoader.Load(root).Select(r => r.extension));
 	}
 
 	[Fact]

@@ -59,6 +59,7 @@ namespace GALRALIX.X3E.CatManager
 
         public static void Save(SettingsKey root, FileOperations.MimeRenameRules list)
         {
+            root.DeleteSubKey("MimeRenameRules");
             SettingsKey mimeRoot = root.CreateSubKey("MimeRenameRules");
 
             int i = 0;
